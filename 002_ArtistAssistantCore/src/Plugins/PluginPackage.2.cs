@@ -1,0 +1,43 @@
+using System.Runtime.Loader;
+using System.Text.Json;
+using System.Text.Json.Serialization;
+
+namespace ArtistAssistant.Core.Plugins;
+
+/// <summary>
+/// How a package about to be installed relates to what is already
+/// installed.
+/// </summary>
+public enum InstallKind
+{
+    /// <summary>
+    /// New is zero, the default. Members are numbered by position, so reordering them changes which
+    /// member any saved number maps to.
+    /// </summary>
+    New,
+    Update,
+    SameVersion,
+    Older,
+}
+
+/// <summary>
+/// Names exactly the way a package went wrong — so the message
+/// can help the person decide what to do next.
+/// </summary>
+public enum PackageProblem
+{
+    /// <summary>The file is not a plugin package.</summary>
+    NotAPlugin,
+
+    /// <summary>The package is damaged.</summary>
+    Damaged,
+
+    /// <summary>The plugin needs a newer app version.</summary>
+    NeedsNewerApp,
+
+    /// <summary>A dependency is missing.</summary>
+    MissingDependency,
+
+    /// <summary>The assembly name it presents is already in use by another plugin.</summary>
+    AssemblyNameInUse,
+}
