@@ -13,18 +13,3 @@ public enum BackupProblem
     NotABackup,
     Damaged,
 }
-
-/// <summary>
-/// The backup's self-description.
-/// </summary>
-/// <param name="Format">
-/// What layout this backup was made in, so a future app knows what
-/// it is opening.
-/// </param>
-/// <param name="AppVersion">
-/// What version of Artist Assistant made it.
-/// </param>
-/// <param name="Created">
-/// When it was made.
-/// </param>
-public sealed record BackupManifest(int Format, string AppVersion, DateTimeOffset Created);

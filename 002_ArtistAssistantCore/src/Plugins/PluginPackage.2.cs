@@ -17,7 +17,7 @@ public enum InstallKind
     New,
     Update,
     SameVersion,
-    Older,
+    Downgrade,
 }
 
 /// <summary>

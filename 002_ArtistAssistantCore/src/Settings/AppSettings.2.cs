@@ -84,17 +84,3 @@ public enum StartPage
     /// </summary>
     LastPage,
 }
-
-/// <summary>
-/// One version's worth of moving a settings-file along.
-/// </summary>
-public interface ISettingsMigration
-{
-    /// <summary>
-    /// The file version this step starts from. Apply returns nothing, so it must make its changes
-    /// on the given object in place.
-    /// </summary>
-    int FromVersion { get; }
-
-    void Apply(System.Text.Json.Nodes.JsonObject settings);
-}

@@ -146,3 +146,50 @@ public sealed class WindowSettings
     /// <summary>The page last open in the main window.</summary>
     public string? LastPage { get; set; }
 }
+
+/// <summary>A window's restore position and size, in screen pixels.</summary>
+public sealed record WindowRect(int X, int Y, int Width, int Height);
+
+/// <summary>The home screen's widgets: the order the user left them in, and the ones taken off.</summary>
+public sealed class HomeSettings
+{
+    public List<string> WidgetOrder { get; set; } = [];
+    public List<string> HiddenWidgets { get; set; } = [];
+}
+
+public sealed class UpdateSettings
+{
+    /// <summary>Take pre-releases from the beta channel.</summary>
+    public bool Beta { get; set; }
+    public DateTimeOffset? LastCheck { get; set; }
+
+    /// <summary>The version that ran last, so the first run of a new one can say what changed.</summary>
+    public string? LastRunVersion { get; set; }
+}
+
+public sealed class StoreSettings
+{
+    /// <summary>Updates already told about, as "id@version", so each is told once.</summary>
+    public List<string> NotifiedUpdates { get; set; } = [];
+
+    /// <summary>Plugins whose store install or update finishes at the next start.</summary>
+    public List<string> FinishAfterRestart { get; set; } = [];
+
+    /// <summary>The plugin manager's view as the user left it.</summary>
+    public string LastView { get; set; } = "";
+    public DateTimeOffset? LastBackgroundCheck { get; set; }
+}
+
+/// <summary>The 5.x upgrade's progress; <see cref="UpgradePlan"/> moves it along.</summary>
+public sealed class UpgradeSettings
+{
+    public UpgradeState State { get; set; }
+    public List<string> Selected { get; set; } = [];
+    public Dictionary<string, string> Names { get; set; } = [];
+    public Dictionary<string, UpgradeToolStep> Steps { get; set; } = [];
+    public Dictionary<string, string> Summaries { get; set; } = [];
+    public bool? StartWithWindows { get; set; }
+    public bool StartWithWindowsDone { get; set; }
+    public UpgradeRemoveStep Remove5 { get; set; }
+    public bool FiveXInstalled { get; set; }
+}

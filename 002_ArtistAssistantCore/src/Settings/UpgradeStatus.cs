@@ -35,4 +35,7 @@ public enum UpgradeToolStep
     Installed,
     Imported,
     Failed,
+
+    /// <summary>Installed, with its data being brought over.</summary>
+    Importing,
 }

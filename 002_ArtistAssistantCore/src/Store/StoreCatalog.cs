@@ -233,7 +233,7 @@ public static partial class StoreCatalogParser
 /// <param name="Catalog">What was read; the previous one, if the fetch failed; null if there has never been one.</param>
 /// <param name="FetchedAt">When the current outcome was reached; null if never.</param>
 public sealed record CatalogResult(
-    CatalogOutcome Outcome, StoreCatalog? Catalog, DateTimeOffset? FetchedAt)
+    CatalogOutcome Outcome, StoreCatalog? Catalog = null, DateTimeOffset? FetchedAt = null)
 {
     /// <summary>Whether there is anything to show.</summary>
     public bool HasPlugins => Catalog?.Plugins is { Count: > 0 };
