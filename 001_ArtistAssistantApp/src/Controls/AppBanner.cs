@@ -79,7 +79,7 @@ public sealed partial class AppBanner : UserControl
     /// At narrow widths the buttons wrap beneath the message.
     private void ApplyLayout()
     {
-        var narrow = _layout.Current == Breakpoint.Narrow;
+        var narrow = _layout.Current == Breakpoint.Compact;
         // Narrow moves the buttons to row 1 under the text column; otherwise they sit in the
         // right-hand Auto column on row 0.
         Grid.SetRow(_buttons, narrow ? 1 : 0);

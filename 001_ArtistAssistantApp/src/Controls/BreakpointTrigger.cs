@@ -10,11 +10,11 @@ public sealed class BreakpointTrigger : StateTriggerBase
 {
     public static readonly DependencyProperty MinProperty =
         DependencyProperty.Register(nameof(Min), typeof(Breakpoint), typeof(BreakpointTrigger),
-            new PropertyMetadata(Breakpoint.Narrow, (d, _) => ((BreakpointTrigger)d).Update()));
+            new PropertyMetadata(Breakpoint.Compact, (d, _) => ((BreakpointTrigger)d).Update()));
 
     public static readonly DependencyProperty MaxProperty =
         DependencyProperty.Register(nameof(Max), typeof(Breakpoint), typeof(BreakpointTrigger),
-            new PropertyMetadata(Breakpoint.Ultrawide, (d, _) => ((BreakpointTrigger)d).Update()));
+            new PropertyMetadata(Breakpoint.Expanded, (d, _) => ((BreakpointTrigger)d).Update()));
 
     /// Smallest breakpoint this state applies at (inclusive).
     public Breakpoint Min { get => (Breakpoint)GetValue(MinProperty); set => SetValue(MinProperty, value); }
@@ -44,7 +44,7 @@ public sealed class BreakpointTrigger : StateTriggerBase
     {
         // With no layout service instance the trigger treats the width as Standard and never
         // updates again.
-        var current = LayoutService.Instance?.Current ?? Breakpoint.Standard;
+        var current = LayoutService.Instance?.Current ?? Breakpoint.Expanded;
         // The check compares enum order, so it relies on Breakpoint values rising from narrow to
         // wide; with Min above Max the state is never active.
         SetActive(current >= Min && current <= Max);

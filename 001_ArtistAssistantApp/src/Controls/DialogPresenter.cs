@@ -56,7 +56,7 @@ public sealed class DialogPresenter
             // Handling stops here until a positive width arrives, which leaves the chrome from
             // OpenAsync in place.
             if (width <= 0) return; // a freshly-shown XamlRoot momentarily reports 0 — act only on a real size
-            var bp = Breakpoints.FromWidth(width) == Breakpoint.Compact ? Breakpoint.Compact : Breakpoint.Full;
+            var bp = Breakpoints.FromWidth(width) == Breakpoint.Compact ? Breakpoint.Compact : Breakpoint.Expanded;
             ApplyChrome(dialog, bp, width, session.Spec.Width);
             // The template's BackgroundElement keeps its own MinWidth/MaxWidth, so set it to the new width too.
             var targetWidth = (double)dialog.Resources["ContentDialogMinWidth"];

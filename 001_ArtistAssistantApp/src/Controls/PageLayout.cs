@@ -61,7 +61,7 @@ public static class PageLayout
     {
         // With no LayoutService the padding is computed for Wide, so a host built before the
         // service exists gets 40 on each side.
-        Thickness t = PaddingFor(mode, Services.LayoutService.Instance?.Current ?? Sdk.Breakpoint.Wide);
+        Thickness t = PaddingFor(mode, Services.LayoutService.Instance?.Current ?? Sdk.Breakpoint.Expanded);
         // Panels and controls take the value as inner Padding; any other element falls back to
         // Margin, which spaces it from its parent instead.
         switch (el)

@@ -415,7 +415,7 @@ public sealed partial class PluginManagerPage
     {
         // At the wide breakpoint the details sit beside the list and ignore IsDetailOpen. Clearing
         // it means a later return to a narrow width starts with the overlay closed.
-        if (e >= Breakpoint.Wide)
+        if (e >= Breakpoint.Expanded)
             ViewModel.IsDetailOpen = false;
         ViewModel.Sync();
         ApplyLayout();
@@ -430,9 +430,9 @@ public sealed partial class PluginManagerPage
 
         // Narrower cards and a tighter empty state at the narrow breakpoint
 
-        _grid.MinItemWidth = _layout.Current == Breakpoint.Narrow ? 240 : 280;
-        _empty.Margin = new Thickness(0, _layout.Current == Breakpoint.Narrow ? 16 : 32, 0, 0);
-        _empty.Padding = _layout.Current == Breakpoint.Narrow
+        _grid.MinItemWidth = _layout.Current == Breakpoint.Compact ? 240 : 280;
+        _empty.Margin = new Thickness(0, _layout.Current == Breakpoint.Compact ? 16 : 32, 0, 0);
+        _empty.Padding = _layout.Current == Breakpoint.Compact
             ? new Thickness(20, 24, 20, 24)
             : new Thickness(20, 40, 20, 40);
     }
@@ -740,7 +740,7 @@ public sealed partial class PluginManagerPage
 
         // The rows stack only at the narrow breakpoint
 
-        var stacked = _layout.Current == Breakpoint.Narrow;
+        var stacked = _layout.Current == Breakpoint.Compact;
         for (var i = 0; i < shown.Count; i++)
         {
             if (!_rows.TryGetValue(shown[i].Id, out var row))
@@ -823,7 +823,7 @@ public sealed partial class PluginManagerPage
     void UpdateDetails()
     {
         // Wide and above put the pane beside the list. Anything narrower overlays it.
-        var beside = _layout.Current >= Breakpoint.Wide;
+        var beside = _layout.Current >= Breakpoint.Expanded;
         var row = ViewModel.Selected;
         var r = Application.Current.Resources;
         var browse = View == BrowseView;

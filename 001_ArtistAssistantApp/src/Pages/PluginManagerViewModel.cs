@@ -132,7 +132,7 @@ public sealed partial class PluginManagerViewModel : ObservableObject
 
         // The default selection is only picked on Expanded and up; on narrower tiers nothing is
         // selected until a row is chosen.
-        if (Selected is null && Rows.Count > 0 && _layout.Current >= LayoutTier.Expanded)
+        if (Selected is null && Rows.Count > 0 && _layout.Current >= Breakpoint.Expanded)
         {
             Selected = Rows[0];
         }
@@ -141,7 +141,7 @@ public sealed partial class PluginManagerViewModel : ObservableObject
         // selection after a tier change, still need their borders set here.
         foreach (var row in Rows)
         {
-            row.IsSelected = ReferenceEquals(row, Selected) && _layout.Current >= LayoutTier.Expanded;
+            row.IsSelected = ReferenceEquals(row, Selected) && _layout.Current >= Breakpoint.Expanded;
         }
 
         // These computed properties depend on Rows.Count and raise no change notification of their
@@ -162,14 +162,14 @@ public sealed partial class PluginManagerViewModel : ObservableObject
         Selected = row;
         // On Expanded and up this resets IsDetailOpen to false, since the pane is already beside
         // the list.
-        IsDetailOpen = _layout.Current < LayoutTier.Expanded;
+        IsDetailOpen = _layout.Current < Breakpoint.Expanded;
     }
 
     partial void OnSelectedChanged(PluginRowViewModel? value)
     {
         foreach (var row in Rows)
         {
-            row.IsSelected = ReferenceEquals(row, value) && _layout.Current >= LayoutTier.Expanded;
+            row.IsSelected = ReferenceEquals(row, value) && _layout.Current >= Breakpoint.Expanded;
         }
     }
 

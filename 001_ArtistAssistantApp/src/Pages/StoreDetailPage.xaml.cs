@@ -159,7 +159,7 @@ public sealed partial class StoreDetailPage : Page
     private void Build(StoreEntry entry)
     {
         var res = Application.Current.Resources;
-        var windowed = _layout.Current is Breakpoint.None;
+        var windowed = _layout.Current is Breakpoint.Compact;
         var wide = _layout.Current >= Breakpoint.Medium;
 
         // A sub-page, and this one names the plugin rather than the "Browse plugins" it sits under.
@@ -511,7 +511,7 @@ public sealed partial class StoreDetailPage : Page
 
     private void UpdateDynamic(StoreEntry entry)
     {
-        var windowed = _layout.Current is Breakpoint.None;
+        var windowed = _layout.Current is Breakpoint.Compact;
         var state = StorePresenter.Shown(_store, entry);
         var busy = StorePresenter.Busy(_store, entry);
 

@@ -1,7 +1,6 @@
 using System.Globalization;
 using ArtistAssistant.App.Controls;
 using ArtistAssistant.Sdk;
-using ArtistAssistant.Sdk.Common;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Automation;
 using Microsoft.UI.Xaml.Automation.Peers;

@@ -523,7 +523,7 @@ public sealed class UpgradeService
         // One bar per page, each with its own handle, so both are disposed together.
         foreach (string page in new[] { "home", "plugins" })
         {
-            _infoBars.Add(_feedback.ShowPageInfoBar(page, Severity.Information, reminder.Title,
+            _infoBars.Add(_feedback.ShowPageInfoBar(page, Severity.Info, reminder.Title,
                 reminder.Message, new FeedbackAction(reminder.Action, () => { Show(reminder.Resume); return Task.CompletedTask; })));
         }
     }
