@@ -31,7 +31,8 @@ public sealed class NotesPlugin : IPlugin
             .Choice(
                 "font",
                 strings.Get("SettingFont"),
-                valueLabels:
+                null,
+                options:
                 [
                     ("sans", strings.Get("FontSans")),
                     ("mono", strings.Get("FontMono")),
@@ -45,7 +46,7 @@ public sealed class NotesPlugin : IPlugin
                 "startup",
                 strings.Get("SettingStartup"),
                 strings.Get("SettingStartupDescription"),
-                valueLabels:
+                options:
                 [
                     ("continue", strings.Get("StartupContinue")),
                     ("fresh", strings.Get("StartupFresh")),
@@ -54,7 +55,8 @@ public sealed class NotesPlugin : IPlugin
             .Choice(
                 "lineEndings",
                 strings.Get("SettingLineEndings"),
-                valueLabels:
+                null,
+                options:
                 [
                     ("crlf", strings.Get("LineEndingCrLf")),
                     ("lf", strings.Get("LineEndingLf")),
@@ -81,7 +83,7 @@ public sealed class NotesPlugin : IPlugin
             strings.Get("CommandNewNote"),
             () =>
             {
-                Controller.NewDocument(addTab: true);
+                Controller.NewDocument(reuseEmpty: false);
                 OpenPage();
                 return Task.CompletedTask;
             })));

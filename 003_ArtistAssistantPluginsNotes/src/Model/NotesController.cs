@@ -144,6 +144,24 @@ public sealed class NotesController : IDisposable
     public IPluginContext Context => _context;
 
     /// <summary>
+    /// Called once after construction: the recent list, the session (continued, or kept and
+    /// cleared for a fresh start), the 5.x offer, and at least one tab.
+    /// </summary>
+    public void Load()
+    {
+        _recent = _context.Storage.GetSettings<RecentFiles>();
+        // A fresh start whose notes can't all be kept continues the session instead.
+        if (Options.ContinueSession || !KeepSession())
+            RestoreSession();
+        else
+            ClearSession();
+        FiveXNoteAvailable = ReadFiveXNote() is not null;
+        OfferFiveX = FiveXNoteAvailable && !Archive.FiveXOffered;
+        if (Documents.Count == 0)
+            Add(NewUntitled());
+    }
+
+    /// <summary>
     /// 5.x's WorkTracker note, read from the legacy data. Null where there
     /// is none, or it couldn't be read - both are "no offer", with the log
     /// saying which.
@@ -854,7 +872,7 @@ public sealed class NotesController : IDisposable
         int n = Archive.Notes.Count;
         if (n == 0) return;
         string body = n == 1 ? S("ClearKeptBodyOne") : string.Format(S("ClearKeptBody"), n);
-        if (!await _context.Feedback.ConfirmAsync(S("ClearKeptTitle"), body, S("ClearKeptConfirm"), defaultToCancel: true))
+        if (!await _context.Feedback.ConfirmAsync(S("ClearKeptTitle"), body, S("ClearKeptConfirm"), destructive: true))
             return;
         Archive.Clear();
         ArchiveChanged?.Invoke(this, EventArgs.Empty);

@@ -572,7 +572,7 @@ public sealed partial class NotesPage : UserControl
 			{
 				var when = kept.KeptAt.LocalDateTime.ToString("g", CultureInfo.CurrentCulture);
 				var item = new MenuFlyoutItem { Text = string.Format(CultureInfo.CurrentCulture, S("RecoverItem"), kept.Title, when) };
-				var tip = string.Format(CultureInfo.CurrentCulture, S(kept.Reason == KeepReason.Session ? "RecoverTipSession" : "RecoverTipDiscarded"), when);
+				var tip = string.Format(CultureInfo.CurrentCulture, S(kept.Reason == KeptReason.Session ? "RecoverTipSession" : "RecoverTipDiscarded"), when);
 				ToolTipService.SetToolTip(item, kept.FilePath is { } path ? path + "\n" + tip : tip);
 				item.Click += (_, _) => _controller.Recover(kept);
 				menu.Items.Add(item);
@@ -642,7 +642,7 @@ public sealed partial class NotesPage : UserControl
 			parts.Add(S("OfferFiveX"));
 		}
 		parts.Add(S("OfferLater"));
-		_offerBar = _context.Feedback.ShowPageInfoBar("main", Severity.Informational, S("OfferTitle"), string.Join(" ", parts),
+		_offerBar = _context.Feedback.ShowPageInfoBar("main", Severity.Info, S("OfferTitle"), string.Join(" ", parts),
 		[
 			new FeedbackAction(S("OfferBringBack"), () =>
 			{
