@@ -19,6 +19,7 @@ using Microsoft.Extensions.Logging;
 using Microsoft.Windows.AppLifecycle;
 using Serilog;
 using Windows.ApplicationModel.Activation;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 
 namespace ArtistAssistant.App;
 

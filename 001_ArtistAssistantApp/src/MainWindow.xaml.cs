@@ -16,8 +16,8 @@ using ArtistAssistant.Core.Plugins;
 using ArtistAssistant.Core.Settings;
 using ArtistAssistant.Core.Store;
 using ArtistAssistant.Sdk;
-using H.NotifyIcon.WinUI;
 using Microsoft.Extensions.Logging;
+using Microsoft.UI;
 using Microsoft.UI.Composition;
 using Microsoft.UI.Dispatching;
 using Microsoft.UI.Input;
@@ -183,7 +183,7 @@ public sealed partial class MainWindow : Window, IAppWindow
         if (_shutdownDone) return;
 
         args.Cancel = true;
-        if (_quitting || _settings.Current.Startup.CloseAction == CloseAction.Exit)
+        if (_quitting || _settings.Current.Startup.CloseAction == CloseAction.Quit)
         {
             _ = QuitAsync(false);
             return;
@@ -1017,7 +1017,7 @@ public sealed partial class MainWindow : Window, IAppWindow
         // A plugin with no matching page is available only through its own placeholder key while
         // it is enabled and neither disabled nor paused.
         return plugin != null && plugin.IsEnabled && key == plugin.PlaceholderKey &&
-               plugin.State is not (PluginState.Disabled or PluginState.Paused);
+               plugin.State is not (PluginState.Off or PluginState.Paused);
     }
 
     // One sidebar entry per shown page of a running plugin, else a placeholder while it loads or

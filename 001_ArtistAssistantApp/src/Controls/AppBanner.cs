@@ -25,7 +25,7 @@ public sealed partial class AppBanner : UserControl
         Model = model;
         _layout = App.GetService<LayoutService>();
         var res = Application.Current.Resources;
-        var (_, _, bg, border) = SeverityMap.Tokens(model.Severity);
+        var (_, bg, border, _) = SeverityMap.Tokens(model.Severity);
 
         _grid = new Grid { ColumnSpacing = 12, RowSpacing = 8 };
         _grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });

@@ -11,10 +11,8 @@ using Microsoft.UI.Xaml.Input;
 using Microsoft.UI.Xaml.Media;
 using Microsoft.UI.Xaml.Media.Imaging;
 using Windows.Foundation;
-using ArtistAssistant.App.Rendering;
 using ArtistAssistant.App.Services;
 using ArtistAssistant.App.Services.Feedback;
-using ArtistAssistant.App.Views;
 using U = Microsoft.UI.Xaml.Controls;
 using W = Microsoft.UI.Xaml;
 

@@ -60,7 +60,7 @@ public sealed partial class HomeViewModel : ObservableObject
         var none = plugins.Count == 0;
         // All() is true on an empty list, so the !none guard keeps zero plugins from counting as
         // all off.
-        var allOff = !none && plugins.All(p => p.State is PluginState.Disabled or PluginState.Paused);
+        var allOff = !none && plugins.All(p => p.State is PluginState.Off or PluginState.Paused);
 
         ShowEmpty = none ? Visibility.Visible : Visibility.Collapsed;
         ShowOff = allOff ? Visibility.Visible : Visibility.Collapsed;

@@ -489,7 +489,7 @@ public sealed partial class PluginManagerPage
 
             // A refresh without forcing
 
-            _store.RefreshAsync();
+            _store.RefreshAsync(force: false);
         }
         UpdateDetails();
         RenderStore();
@@ -567,10 +567,10 @@ public sealed partial class PluginManagerPage
 
         switch (outcome)
         {
-            case CatalogOutcome.Stale:
+            case CatalogOutcome.CachedOffline:
                 ShowBar(Loc.Get("Store_Offline_Title"), Loc.Format("Store_Offline_Message", stamp));
                 break;
-            case CatalogOutcome.NotRespondingCached:
+            case CatalogOutcome.CachedNotResponding:
                 ShowBar(Loc.Get("Store_NotResponding_Title"), Loc.Format("Store_NotRespondingCached_Message", stamp));
                 break;
             default: _storeBar.Visibility = Visibility.Collapsed; break;
@@ -580,7 +580,7 @@ public sealed partial class PluginManagerPage
 
         switch (outcome)
         {
-            case CatalogOutcome.Unreachable:
+            case CatalogOutcome.Offline:
                 ShowEmpty(Severity.Warning, Loc.Get("Store_CantReach_Title"), Loc.Get("Store_CantReach_Message"), retry: true);
                 break;
             case CatalogOutcome.NotResponding:
@@ -593,7 +593,7 @@ public sealed partial class PluginManagerPage
             case CatalogOutcome.Empty:
                 ShowEmpty(Severity.Info, Loc.Get("Store_Empty_Title"), Loc.Get("Store_Empty_Message"), retry: false);
                 break;
-            case CatalogOutcome.NothingForApp:
+            case CatalogOutcome.NoStoreForVersion:
                 ShowEmpty(Severity.Info, Loc.Get("Store_NoStore_Title"),
                     Loc.Format("Store_NoStore_Message", StorePresenter.Short(StoreService.AppVersion)), retry: false);
                 break;
@@ -602,7 +602,7 @@ public sealed partial class PluginManagerPage
 
         // The grid needs at least one plugin and an outcome with catalog data: fresh, stale or a
         // cached copy while the store does not respond.
-        var showGrid = catalog?.Plugins is { Count: > 0 } && outcome is CatalogOutcome.Fresh or CatalogOutcome.Stale or CatalogOutcome.NotRespondingCached;
+        var showGrid = catalog?.Plugins is { Count: > 0 } && outcome is CatalogOutcome.Fresh or CatalogOutcome.CachedOffline or CatalogOutcome.CachedNotResponding;
         _gridHeader.Visibility = showGrid ? Visibility.Visible : Visibility.Collapsed;
         _grid.Visibility = showGrid ? Visibility.Visible : Visibility.Collapsed;
         if (showGrid)
@@ -888,7 +888,7 @@ public sealed partial class PluginManagerPage
         var header = new Grid { ColumnSpacing = 14 };
         header.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
         header.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
-        header.Children.Add(PluginTile.Create(plugin.IsSigned, 56, icon: plugin.Installed.IconPath));
+        header.Children.Add(PluginTile.Create(plugin.IsSigned, 56, iconPath: plugin.Installed.IconPath));
         var titles = new StackPanel { Spacing = 2, VerticalAlignment = VerticalAlignment.Center };
         titles.Children.Add(new TextBlock { Text = row.Name, FontSize = 20, FontWeight = FontWeights.SemiBold, TextWrapping = TextWrapping.Wrap });
         titles.Children.Add(new TextBlock { Text = row.VersionAuthor, FontSize = 12, Foreground = (Brush)r["AATextMutedBrush"], TextWrapping = TextWrapping.Wrap });

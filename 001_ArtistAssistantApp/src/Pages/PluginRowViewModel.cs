@@ -170,7 +170,7 @@ public sealed partial class PluginRowViewModel : ObservableObject
 		// With no catalogue loaded, or for a removed plugin, Source stays null, so neither source
 		// tag nor a SourceNote appears.
 		Source = _store.Current?.Catalog is null || runtime.IsRemoved ? null : _store.SourceOf(runtime);
-		if (Source == InstalledSource.FromFile)
+		if (Source == InstalledSource.File)
 		{
 			tags.Add(new PluginTag(Loc.Get("PluginTag_FromFile"), B("AATagNeutralFillBrush"), B("AATagNeutralTextBrush")));
 		}
@@ -182,14 +182,14 @@ public sealed partial class PluginRowViewModel : ObservableObject
 		{
 			tags.Add(new PluginTag(Loc.Get("PluginTag_RestartPending"), B("AAWarningBackgroundBrush"), B("AATagWarningTextBrush")));
 		}
-		else if (_store.Find(runtime.Id) is { } entry && _store.StateOf(entry) == StorePluginState.Update)
+		else if (_store.Find(runtime.Id) is { } entry && _store.StateOf(entry) == StorePluginState.UpdateAvailable)
 		{
 			tags.Add(new PluginTag(Loc.Format("PluginTag_Update", entry.Version), B("AAInfoBackgroundBrush"), B("AATagInfoTextBrush")));
 		}
 		Tags = tags;
 		SourceNote = Source switch
 		{
-			InstalledSource.FromFile => Loc.Get("Store_FromFileNote"),
+			InstalledSource.File => Loc.Get("Store_FromFileNote"),
 			InstalledSource.NotListed => Loc.Get("Store_NotListedNote"),
 			_ => null!
 		};

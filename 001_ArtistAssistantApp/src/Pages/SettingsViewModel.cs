@@ -101,7 +101,7 @@ public sealed partial class SettingsViewModel : ObservableObject, IDisposable
   public bool ShowUpToDate => this.UpdateState == UpdateState.UpToDate;
 
   [RelayCommand]
-  private Task CheckForUpdates() => this.Updates.CheckAsync(manual: true);
+  private Task CheckForUpdates() => this.Updates.CheckAsync(userInitiated: true);
   [RelayCommand]
   private Task DownloadUpdate() => this.Updates.DownloadAsync();
   [RelayCommand]

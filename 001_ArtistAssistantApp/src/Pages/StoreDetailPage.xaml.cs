@@ -32,6 +32,21 @@ public sealed partial class StoreDetailPage : Page
     private readonly Border _primaryWrapper;
     private Grid _actions = null!;
 
+    public StoreDetailPage()
+    {
+        _store = App.GetService<StoreService>();
+        _layout = App.GetService<LayoutService>();
+        _host = App.GetService<Plugins.PluginHost>();
+        InitializeComponent();
+        _progress = new StoreProgress();
+        _primary = new Button { MinHeight = 32 };
+        StorePresenter.Hook(_primary);
+        _primaryWrapper = StorePresenter.Wrap(_primary);
+        _secondary = new Button { Content = Loc.Get("Store_Open"), Height = 36, MinWidth = 96, Style = (Style)Application.Current.Resources["AAButtonStyle"] };
+        _secondary.Click += OnOpenClicked;
+        _actions = new Grid();
+    }
+
     /// <summary>The plugin id this instance was opened for.</summary>
     public string? PluginId => _id;
 
@@ -89,7 +104,7 @@ public sealed partial class StoreDetailPage : Page
         {
             // Not awaited: the page renders with nothing now, and the Changed event that follows
             // the fetch renders it again.
-            _ = _store.RefreshAsync();
+            _ = _store.RefreshAsync(force: false);
         }
         Render();
     }

@@ -1,6 +1,7 @@
 using Microsoft.UI;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Automation;
+using Microsoft.UI.Xaml.Automation.Peers;
 using Microsoft.UI.Xaml.Media.Imaging;
 using Microsoft.UI.Xaml.Media;
 using Microsoft.UI.Xaml.Controls;
@@ -33,20 +34,20 @@ public static class StorePresenter {
 		var state = store.StateOf(entry);
 		// Only Incompatible is looked at again. An installed copy still runs, so it shows its own
 		// state and not the warning.
-		if (state != StorePluginState.Incompatible) return state;
+		if (state != StorePluginState.NeedsNewerApp) return state;
 		var info = store.InstalledInfoOf(entry.Id);
 		if (info is null) return state;
-		return info.Enabled ? StorePluginState.Installed : StorePluginState.Disabled;
+		return info.Enabled ? StorePluginState.Installed : StorePluginState.InstalledOff;
 	}
 
 	public static StoreChipSpec? Chip(StoreEntry entry, StorePluginState state) => state switch {
-		StorePluginState.Installed or StorePluginState.Disabled =>
+		StorePluginState.Installed or StorePluginState.InstalledOff =>
 			new(Loc.Get("Store_ChipInstalled"), "AASuccessBackgroundBrush", "AATagSuccessTextBrush"),
 		StorePluginState.UpdateAvailable =>
 			new(Loc.Format("Store_ChipUpdate", entry.Version), "AAInfoBackgroundBrush", "AATagInfoTextBrush"),
 		StorePluginState.RestartPending =>
 			new(Loc.Get("PluginTag_RestartPending"), "AAWarningBackgroundBrush", "AATagWarningTextBrush"),
-		StorePluginState.Incompatible =>
+		StorePluginState.NeedsNewerApp =>
 			new(Loc.Format("Store_ChipNeedsApp", Short(entry.MinAppVersion)), "AAWarningBackgroundBrush", "AATagWarningTextBrush"),
 		_ => null
 	};
@@ -68,7 +69,7 @@ public static class StorePresenter {
 				return new(detail ? Loc.Format("Store_UpdateTo", entry.Version) : Loc.Get("Store_Update"),
 						   true, !offline,
 						   Loc.Format("Store_UpdateName", entry.Name, entry.Version), why, () => store.UpdateAsync(entry));
-			case StorePluginState.Incompatible: {
+			case StorePluginState.NeedsNewerApp: {
 				string need = Short(entry.MinAppVersion);
 				// The button is always disabled here, whatever the connection, and its action does
 				// nothing. The tooltip names the app version it needs in place of the offline
@@ -131,7 +132,7 @@ public static class StorePresenter {
 	public static FrameworkElement Tile(StoreService store, StoreEntry entry, double size) {
 		var host = new Grid { Width = size, Height = size, VerticalAlignment = VerticalAlignment.Center };
 		AutomationProperties.SetAccessibilityView(host, AccessibilityView.Raw);
-		FrameworkElement tile = PluginTile.Create(square: true, size, displayName: null, iconPath: null);
+		FrameworkElement tile = PluginTile.Create(signed: true, size, icon: null, iconPath: null);
 		host.Children.Add(tile);
 		Uri? url = entry.Icon;
 		// The fetch is not awaited, so the tile returns at once with the lettered square and is
@@ -143,7 +144,7 @@ public static class StorePresenter {
 			string? path = await store.Client.GetImageAsync(u);
 			// A null path keeps the lettered square in place.
 			if (path is null) return;
-			FrameworkElement art = PluginTile.Create(true, size, displayName: null, iconPath: path);
+			FrameworkElement art = PluginTile.Create(true, size, icon: null, iconPath: path);
 			switch (art) {
 				// Only an Image inside a Border gets the failure hook, and that hook puts the
 				// lettered square back if the file cannot be shown.

@@ -648,7 +648,7 @@ public sealed partial class UpgradePage : Page
             // The line under a name says what is happening to it right now.
             var message = step switch
             {
-                UpgradeToolStep.Done => state.Summaries.GetValueOrDefault(id, "") + (tool.NeedsKeys ? " · " + Loc.Get("Upgrade_PatreonKeysShort") : ""),
+                UpgradeToolStep.Imported => state.Summaries.GetValueOrDefault(id, "") + (tool.NeedsKeys ? " · " + Loc.Get("Upgrade_PatreonKeysShort") : ""),
                 UpgradeToolStep.Failed => Loc.Get("Upgrade_Failed"),
                 _ => activity switch
                 {
@@ -660,10 +660,10 @@ public sealed partial class UpgradePage : Page
             };
             // Known means the service reports a real activity for a tool that is not yet settled;
             // anything else shows as waiting.
-            var known = step is not UpgradeToolStep.Done and not UpgradeToolStep.Failed && activity != UpgradeActivity.Waiting;
+            var known = step is not UpgradeToolStep.Imported and not UpgradeToolStep.Failed && activity != UpgradeActivity.None;
             RowState kind = step switch
             {
-                UpgradeToolStep.Done => RowState.Done,
+                UpgradeToolStep.Imported => RowState.Done,
                 UpgradeToolStep.Failed => RowState.Failed,
                 _ => known ? RowState.Working : RowState.Waiting,
             };
@@ -687,9 +687,9 @@ public sealed partial class UpgradePage : Page
         {
             var (message, kind) = state.Remove5 switch
             {
-                UpgradeRemoveStep.Removed => (Loc.Get("Upgrade_RemoveDone"), RowState.Done),
+                UpgradeRemoveStep.Done => (Loc.Get("Upgrade_RemoveDone"), RowState.Done),
                 UpgradeRemoveStep.Kept => (Loc.Get("Upgrade_RemoveKept"), RowState.Held),
-                UpgradeRemoveStep.Skipped => (_upgrade.Install.IsRunning ? Loc.Get("Upgrade_RemoveOpen") : Loc.Get("Upgrade_RemoveHeld"), RowState.Held),
+                UpgradeRemoveStep.Held => (_upgrade.Install.IsRunning ? Loc.Get("Upgrade_RemoveOpen") : Loc.Get("Upgrade_RemoveHeld"), RowState.Held),
                 _ => _upgrade.IsRemoving ? (Loc.Get("Upgrade_RemoveWorking"), RowState.Working) : (Loc.Get("Upgrade_RemoveQueued"), RowState.Waiting),
             };
             list.Children.Add(ProgressRow(SystemTile("\uE74D"), Loc.Get("Upgrade_RemoveRow"), message, kind));
@@ -836,13 +836,13 @@ public sealed partial class UpgradePage : Page
         }
         if (state.StartWithWindows.GetValueOrDefault() && state.StartWithWindowsDone) list.Children.Add(SummaryRow(Severity.Success, Loc.Get("Upgrade_StartWithWindows"), Loc.Get("Upgrade_DoneSww")));
         // Removal is shown as done only where the old version was installed to begin with.
-        if (state.Remove5 == UpgradeRemoveStep.Removed && state.FiveXInstalled) list.Children.Add(SummaryRow(Severity.Success, Loc.Get("Upgrade_FiveXName"), Loc.Get("Upgrade_RemoveDone")));
+        if (state.Remove5 == UpgradeRemoveStep.Done && state.FiveXInstalled) list.Children.Add(SummaryRow(Severity.Success, Loc.Get("Upgrade_FiveXName"), Loc.Get("Upgrade_RemoveDone")));
         if (state.Remove5 == UpgradeRemoveStep.Kept) list.Children.Add(SummaryRow(Severity.Warning, Loc.Get("Upgrade_FiveXName"), Loc.Get("Upgrade_RemoveKept")));
         Card.Children.Add(list);
 
         // Skipped means the old version stays installed with no decision yet, so the choice to
         // keep or remove it is offered here.
-        if (state.Remove5 == UpgradeRemoveStep.Skipped)
+        if (state.Remove5 == UpgradeRemoveStep.Held)
         {
             // The offer to remove the earlier version, which is still installed.
             var offer = new StackPanel { Spacing = 10 };
@@ -943,7 +943,7 @@ public sealed partial class UpgradePage : Page
         foreach (var id in state.Selected)
         {
             var name = state.Names.GetValueOrDefault(id, id);
-            var ready = UpgradePlan.Step(state, id) == UpgradeToolStep.Done;
+            var ready = UpgradePlan.Step(state, id) == UpgradeToolStep.Imported;
 
             var row = new Grid { ColumnSpacing = 12 };
             row.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });

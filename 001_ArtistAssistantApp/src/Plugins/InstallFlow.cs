@@ -114,10 +114,10 @@ public sealed class InstallFlow
         // for this. The dialog is already where the consent is going to be, so when the
         // reading finishes it changes in place instead of closing and a second one opening.
         DialogSession session = await shell.OpenDialogAsync(new DialogSpec(
-            title: Loc.Get("Install_ReadingTitle"),
-            content2: Reading(),
-            cancellable: true,
-            buttons:
+            Title: Loc.Get("Install_ReadingTitle"),
+            Content: Reading(),
+            AllowEscape: true,
+            Buttons:
             [
                 new DialogButton("cancel", Loc.Get("Dialog_Cancel"),
                     DialogButtonKind.Normal, true, cancel.Cancel),
@@ -154,9 +154,9 @@ public sealed class InstallFlow
             // Explained here, not in a log. This is the one paragraph about *this file*.
             if (session.IsClosed) return InstallFlowResult.Cancelled;
             session.Update(new DialogSpec(
-                title: Loc.Get("Install_InvalidTitle"),
-                content: ReasonText(ex),
-                buttons:
+                Title: Loc.Get("Install_InvalidTitle"),
+                Body: ReasonText(ex),
+                Buttons:
                 [
                     new DialogButton("ok", Loc.Get("Dialog_OK"),
                         DialogButtonKind.Primary, true),
@@ -206,7 +206,7 @@ public sealed class InstallFlow
 
                 // The restart flag alone decides which success value is returned.
                 outcome = done.RestartRequired
-                    ? InstallFlowResult.InstalledNeedsRestart
+                    ? InstallFlowResult.UpdatedAfterRestart
                     : InstallFlowResult.Installed;
                 return outcome;
             }
@@ -214,9 +214,9 @@ public sealed class InstallFlow
             // Opens with only the name as its title. AskAndInstallAsync replaces the whole spec
             // before anything waits on the person.
             DialogSession session = await window.Value.OpenDialogAsync(new DialogSpec(
-                title: package.Manifest.Name,
-                content: null!,
-                cancellable: true));
+                Title: package.Manifest.Name,
+                Body: null!,
+                AllowEscape: true));
 
             outcome = await AskAndInstallAsync(session, package, plan, newPermissions, source: "store");
             return outcome;
@@ -252,9 +252,9 @@ public sealed class InstallFlow
             // This is shown instead of consent for an unsigned package when the setting is off. It
             // returns Blocked whichever button is pressed.
             session.Update(new DialogSpec(
-                title: Loc.Get("Install_BlockedTitle"),
-                content2: Blocked(),
-                buttons:
+                Title: Loc.Get("Install_BlockedTitle"),
+                Content: Blocked(),
+                Buttons:
                 [
                     new DialogButton("cancel", Loc.Get("Dialog_Cancel"), DialogButtonKind.Normal, true),
                     new DialogButton("settings", Loc.Get("Install_OpenSettings"),
@@ -280,9 +280,9 @@ public sealed class InstallFlow
             case InstallKind.SameVersion:
                 // So a same-version file does not get installed silently.
                 session.Update(new DialogSpec(
-                    title: Loc.Format("Install_UpdateTitle", manifest.Name),
-                    content: Loc.Get("Install_SameVersion"),
-                    buttons: [new DialogButton("ok", Loc.Get("Dialog_OK"),
+                    Title: Loc.Format("Install_UpdateTitle", manifest.Name),
+                    Body: Loc.Get("Install_SameVersion"),
+                    Buttons: [new DialogButton("ok", Loc.Get("Dialog_OK"),
                         DialogButtonKind.Primary, true)]));
                 await session.Completion;
                 return InstallFlowResult.AlreadyInstalled;
@@ -293,9 +293,9 @@ public sealed class InstallFlow
                 // The one case worth a dialog of its own: the new version asks for something
                 // the old one did not.
                 session.Update(new DialogSpec(
-                    title: Loc.Format("Install_UpdateTitle", manifest.Name),
-                    content2: Consent(package, newPermissions),
-                    buttons:
+                    Title: Loc.Format("Install_UpdateTitle", manifest.Name),
+                    Content: Consent(package, newPermissions),
+                    Buttons:
                     [
                         cancel,
                         new DialogButton("update", Loc.Get("Install_Update"),
@@ -307,31 +307,31 @@ public sealed class InstallFlow
                 // Existing is expected here, because an Update plan is always an update to an
                 // installed plugin.
                 session.Update(new DialogSpec(
-                    title: Loc.Format("Install_UpdateTitle", manifest.Name),
-                    content: Loc.Format("Install_VersionChange",
+                    Title: Loc.Format("Install_UpdateTitle", manifest.Name),
+                    Body: Loc.Format("Install_VersionChange",
                         plan.Existing!.State.Version, manifest.Version),
-                    buttons:
+                    Buttons:
                     [
                         cancel,
                         new DialogButton("update", Loc.Get("Install_Update"),
                             DialogButtonKind.Primary, false, () => Proceed(true)),
                     ],
-                    content2: SignatureBox(package)));
+                    Content: SignatureBox(package)));
                 break;
 
             case InstallKind.Downgrade:
                 // Allowed, with a warning.
                 session.Update(new DialogSpec(
-                    title: Loc.Format("Install_UpdateTitle", manifest.Name),
-                    content: Loc.Format("Install_VersionChange",
+                    Title: Loc.Format("Install_UpdateTitle", manifest.Name),
+                    Body: Loc.Format("Install_VersionChange",
                         plan.Existing!.State.Version, manifest.Version),
-                    buttons:
+                    Buttons:
                     [
                         cancel,
                         new DialogButton("anyway", Loc.Get("Install_InstallAnyway"),
                             DialogButtonKind.Primary, false, () => Proceed(true)),
                     ],
-                    content2: Stack(
+                    Content: Stack(
                         Box(Severity.Warning, Loc.Get("Install_Older")),
                         SignatureBox(package))));
                 break;
@@ -339,9 +339,9 @@ public sealed class InstallFlow
             default:
                 // A first install.
                 session.Update(new DialogSpec(
-                    title: Loc.Format("Install_ConsentTitle", manifest.Name),
-                    content2: Consent(package),
-                    buttons:
+                    Title: Loc.Format("Install_ConsentTitle", manifest.Name),
+                    Content: Consent(package),
+                    Buttons:
                     [
                         cancel,
                         new DialogButton("install", Loc.Get("Install_Install"),
@@ -391,10 +391,10 @@ public sealed class InstallFlow
         // Not cancellable while copying, so Esc cannot close the dialog partway through an
         // install.
         session.Update(new DialogSpec(
-            title: Loc.Format("Install_InstallingTitle", manifest.Name),
-            content2: Stack(header, bar),
-            cancellable: false,
-            buttons:
+            Title: Loc.Format("Install_InstallingTitle", manifest.Name),
+            Content: Stack(header, bar),
+            AllowEscape: false,
+            Buttons:
             [
                 new DialogButton("cancel", Loc.Get("Dialog_Cancel"), DialogButtonKind.Normal, true, null, true),
             ]));
@@ -421,10 +421,10 @@ public sealed class InstallFlow
             // goes up to the entry point's catch and is reported as Failed without a dialog.
             logger.LogError(ex, "Installing {Id} failed", manifest.Id);
             session.Update(new DialogSpec(
-                title: Loc.Get("Install_InvalidTitle"),
-                content: Loc.Get("Install_Reason_CopyFailed"),
-                detail: ex.GetType().Name + ": " + ex.Message,
-                buttons: [new DialogButton("ok", Loc.Get("Dialog_OK"),
+                Title: Loc.Get("Install_InvalidTitle"),
+                Body: Loc.Get("Install_Reason_CopyFailed"),
+                Details: ex.GetType().Name + ": " + ex.Message,
+                Buttons: [new DialogButton("ok", Loc.Get("Dialog_OK"),
                     DialogButtonKind.Primary, true)]));
             await session.Completion;
             return InstallFlowResult.Failed;
@@ -458,7 +458,7 @@ public sealed class InstallFlow
         }
 
         return result.RestartRequired
-            ? InstallFlowResult.InstalledNeedsRestart
+            ? InstallFlowResult.UpdatedAfterRestart
             : InstallFlowResult.Installed;
 
         // ProgressBar is 0 to 100.

@@ -574,7 +574,7 @@ internal sealed class PluginContext : IPluginContext, IPageRegistry, IWidgetRegi
         {
             new DialogButton("cancel", Loc.Get("Dialog_Cancel")),
             new DialogButton("confirm", confirmLabel,
-                destructive ? DialogButtonKind.Destructive : DialogButtonKind.Confirm),
+                destructive ? DialogButtonKind.Danger : DialogButtonKind.Primary),
         }));
         // Cancel, and any dismissal that doesn't report "confirm", counts as not confirmed.
         return result.ButtonId == "confirm";

@@ -121,7 +121,7 @@ public sealed partial class PluginHost
             _feedback.Notify(Severity.Error, Loc.Format("Notify_PluginCrashed_Title", p.Name),
                 Loc.Get("Notify_PluginCrashed_Message"),
                 new Sdk.FeedbackAction(Loc.Get("Notify_OpenPluginManager"), () => { _services?.Navigate("plugins"); return Task.CompletedTask; }),
-                dedupeKey: "page:plugins");
+                actionRoute: "page:plugins");
         }
         else
         {

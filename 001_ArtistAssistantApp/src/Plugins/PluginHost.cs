@@ -1,4 +1,5 @@
 using System.IO;
+using System.IO.Compression;
 using System.Reflection;
 using ArtistAssistant.App.Services;
 using ArtistAssistant.App.Services.Feedback;
@@ -163,6 +164,40 @@ public sealed partial class PluginHost
 
     /// <summary>True for plugins that shipped with the app (not user-downloaded ones).</summary>
     public bool IsBundled(string id) => _bundledIds.Contains(id);
+
+    /// <summary>
+    /// Installs each plugin laid out under <see cref="BundledFolder"/> once: not while it is installed, nor after the
+    /// user uninstalled it (DeclinedBundled). Every bundled id is remembered for <see cref="IsBundled"/>.
+    /// </summary>
+    private async Task SeedBundledAsync()
+    {
+        if (!Directory.Exists(BundledFolder)) return;
+
+        foreach (var folder in Directory.EnumerateDirectories(BundledFolder))
+        {
+            var package = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + InstallFlow.FileExtension);
+            try
+            {
+                var manifest = ManifestReader.Parse(File.ReadAllText(Path.Combine(folder, PluginPackageReader.ManifestFileName)));
+                _bundledIds.Add(manifest.Id);
+                if (!SeedBundled || _catalog.Find(manifest.Id) is not null || _settings.Current.Plugins.DeclinedBundled.Contains(manifest.Id))
+                    continue;
+
+                // The catalog installs packages, so the laid-out folder goes in as one and gets the same checks.
+                ZipFile.CreateFromDirectory(folder, package);
+                await _catalog.InstallAsync(_catalog.Plan(PluginPackageReader.Read(package, Trusted, HostSdkVersion)), false);
+                _logger.LogInformation("Bundled plugin {Id} {Version} installed", manifest.Id, manifest.Version);
+            }
+            catch (Exception ex) when (ex is IOException or UnauthorizedAccessException or ManifestException or PackageException)
+            {
+                _logger.LogError(ex, "Bundled plugin in {Folder} can't be installed", folder);
+            }
+            finally
+            {
+                File.Delete(package);
+            }
+        }
+    }
 
     // ---- activation ----
 

@@ -23,6 +23,14 @@ public sealed class PluginLoadContext : AssemblyLoadContext
     /// <summary>Identifier of the plugin this context belongs to.</summary>
     public string PluginId { get; }
 
+    /// <summary>A collectible context that resolves the plugin's own dependencies beside <paramref name="file"/>.</summary>
+    public PluginLoadContext(string id, string file, ILogger logger) : base(id, isCollectible: true)
+    {
+        PluginId = id;
+        _logger = logger;
+        _resolver = new AssemblyDependencyResolver(file);
+    }
+
     protected override Assembly? Load(AssemblyName name)
     {
         // Shared assemblies must come from the default context so types the host and plugin

@@ -34,7 +34,7 @@ public sealed class PluginRuntime
     /// <summary>Where the plugin is in its life.</summary>
     public PluginState State { get; internal set; }
 
-    /// <summary>Why the plugin is <see cref="PluginState.Invalid"/>.</summary>
+    /// <summary>Why the plugin is <see cref="PluginState.Failed"/>.</summary>
     public string? FailureReason { get; internal set; }
 
     /// <summary>Why the plugin is <see cref="PluginState.Failed"/>.</summary>
@@ -73,7 +73,7 @@ public sealed class PluginRuntime
     /// <summary>
     /// Whether the plugin is in a state the user should look at.
     /// </summary>
-    public bool HasProblem => State is PluginState.Invalid or PluginState.Failed;
+    public bool HasProblem => State is PluginState.Failed or PluginState.Crashed;
 
     /// <summary>
     /// These four are set together while code loads; IsCodeLoaded checks only Assembly.

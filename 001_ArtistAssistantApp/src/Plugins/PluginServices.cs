@@ -289,7 +289,7 @@ internal sealed class PluginDialog : IPluginDialog
                     DialogChoiceKind.Danger => DialogButtonKind.Danger,
                     _ => DialogButtonKind.Normal,
                 },
-                IsLoading: false,
+                ClosesDialog: false,
                 () => Choose(index)))];
 
         // Null when every button is Normal, and then nothing is suggested.
@@ -298,16 +298,12 @@ internal sealed class PluginDialog : IPluginDialog
         // A dismissal is checked as choice -1 through the same gate as the buttons.
         return new DialogSpec(
             _request.Title,
-            Message: null,
+            Body: null,
             Buttons: buttons,
-            CloseButton: null,
-            DefaultButtonId: null,
-            OnClick: null,
             Content: _request.Content,
-            AllowDrag: true,
-            SuggestedButtonId: suggested,
+            FocusButtonId: suggested,
             Width: _request.Width,
-            CanClose: () => Allows(-1),
+            OnEscape: () => Allows(-1),
             FocusContent: _request.FocusContent);
     }
 

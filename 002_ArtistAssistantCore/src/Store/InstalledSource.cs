@@ -13,4 +13,7 @@ public enum InstalledSource
 
     /// <summary>Not listed in the catalog.</summary>
     NotListed,
+
+    /// <summary>Not judged: the plugin is gone or its installed version can't be read.</summary>
+    Unknown,
 }

@@ -22,10 +22,10 @@ public static class StandardDialogs
 		// The copy button is not a dismiss button, so copying the details leaves the dialog open.
 		var buttons = details is null ? [new DialogButton("ok", Loc.Get("Dialog_OK"), DialogButtonKind.Primary)] : new[]
 		{
-			new DialogButton("copy", Loc.Get("Dialog_CopyDetails"), DialogButtonKind.Normal, IsDismiss: false, Invoke: () => CopyText(details)),
+			new DialogButton("copy", Loc.Get("Dialog_CopyDetails"), DialogButtonKind.Normal, ClosesDialog: false, Run: () => CopyText(details)),
 			new DialogButton("ok", Loc.Get("Dialog_OK"), DialogButtonKind.Primary)
 		};
-		return feedback.ShowDialogAsync(new DialogSpec(title, body, buttons, Details: details, DefaultButtonId: "ok"));
+		return feedback.ShowDialogAsync(new DialogSpec(title, body, buttons, Details: details, FocusButtonId: "ok"));
 	}
 
 	public static async Task<int> ChooseAsync(IFeedbackService feedback, string title, string body, IReadOnlyList<DialogChoice> choices, UIElement? content = null)
@@ -42,7 +42,7 @@ public static class StandardDialogs
 		// The first Primary or Danger choice becomes the default; with only Normal choices there
 		// is no default.
 		var initial = buttons.FirstOrDefault(b => b.Kind != DialogButtonKind.Normal)?.Id;
-		var result = await feedback.ShowDialogAsync(new DialogSpec(title, body, buttons, DefaultButtonId: initial, Content: content));
+		var result = await feedback.ShowDialogAsync(new DialogSpec(title, body, buttons, FocusButtonId: initial, Content: content));
 		// A result whose id is not an index (no button chosen) maps to -1.
 		return int.TryParse(result.ButtonId, out var index) ? index : -1;
 	}
@@ -89,8 +89,8 @@ public static class StandardDialogs
 		box.Loaded += (_, _) => { box.Focus(FocusState.Programmatic); box.SelectAll(); };
 		session = await window.OpenDialogAsync(new DialogSpec(request.Title, request.Body, new[]
 		{
-			new DialogButton("cancel", Loc.Get("Dialog_Cancel"), IsDismiss: true),
-			new DialogButton("ok", request.ConfirmLabel, Kind: DialogButtonKind.Primary, IsDismiss: false, Invoke: Submit),
+			new DialogButton("cancel", Loc.Get("Dialog_Cancel"), ClosesDialog: true),
+			new DialogButton("ok", request.ConfirmLabel, Kind: DialogButtonKind.Primary, ClosesDialog: false, Run: Submit),
 		}, Content: content));
 		// The "ok" button id alone is not enough; accepted is only set when validation passed.
 		return (await session.Completion).ButtonId == "ok" ? accepted : null;

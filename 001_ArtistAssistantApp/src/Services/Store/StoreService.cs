@@ -17,7 +17,6 @@ using ArtistAssistant.Sdk;
 using System.Text.Json.Serialization;
 using Velopack;
 using WinRT.Interop;
-using ArtistAssistant.App.Plugins.Sources;
 using CommunityToolkit.Mvvm.Messaging;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.UI.Xaml.Controls.Primitives;
@@ -73,7 +72,7 @@ public sealed class StoreService
             Simulation = options.StoreSimulation switch
             {
                 "offline" => StoreSimulation.Offline,
-                "timeout" => StoreSimulation.Timeout,
+                "timeout" => StoreSimulation.NotResponding,
                 "404" => StoreSimulation.NotFound,
                 _ => StoreSimulation.None,
             },
@@ -163,7 +162,7 @@ public sealed class StoreService
 
     public StoreOperation? OperationOf(string id) => _operations.GetValueOrDefault(id);
 
-    public bool IsOffline => Current?.Outcome == CatalogOutcome.Offline;
+    public bool IsOffline => Current?.Outcome is CatalogOutcome.CachedOffline or CatalogOutcome.Offline;
 
     /// <summary>Plugins on this device that didn't come from the store. Empty while there is no catalog.</summary>
     public IReadOnlyList<PluginRuntime> NotInStore => Current?.Catalog is null ? [] :
@@ -202,7 +201,7 @@ public sealed class StoreService
         var result = await RefreshAsync(true);
         // A catalog whose format is too new still counts as read, so the toast answers from what
         // is known.
-        if (result.Outcome is not (CatalogOutcome.Ok or CatalogOutcome.FormatTooNew))
+        if (result.Outcome is not (CatalogOutcome.Fresh or CatalogOutcome.NoStoreForVersion))
         {
             ShowView("browse");
             return;
@@ -265,7 +264,7 @@ public sealed class StoreService
             {
                 case DownloadFailure.Cancelled: return StoreOutcome.Cancelled;
                 case DownloadFailure.NoSpace: return StoreOutcome.NoSpace;
-                case DownloadFailure.NetworkError: return StoreOutcome.NetworkFailed;
+                case DownloadFailure.Network: return StoreOutcome.NetworkFailed;
                 // Any other failure from the downloader is reported as a damaged package.
                 case not DownloadFailure.None: return StoreOutcome.Damaged;
             }
@@ -342,7 +341,7 @@ public sealed class StoreService
                     // cannot help until space is freed.
                     await NoSpaceAsync(entry, download);
                     return StoreOutcome.NoSpace;
-                case DownloadFailure.NetworkError:
+                case DownloadFailure.Network:
                     if (!quiet) Failed(entry, "Store_DownloadFailed_Title", "Store_DownloadFailed_Message");
                     return StoreOutcome.NetworkFailed;
                 case not DownloadFailure.None:
@@ -362,7 +361,7 @@ public sealed class StoreService
             // does only when it adds some.
             var needsApproval = !update || newPermissions.Count > 0;
             // Consenting while permissions wait for approval, otherwise straight to installing.
-            op.Step = needsApproval ? StoreStep.Consenting : StoreStep.Installing;
+            op.Step = needsApproval ? StoreStep.WaitingForOk : StoreStep.Installing;
             Raise();
             await _installGate.WaitAsync();
             InstallFlowResult result;
@@ -526,7 +525,7 @@ public sealed class StoreService
             var (catalog, at) = cached;
             // A cached catalog with no plugins is treated like one whose format is too new, so it
             // is shown without offering anything from it.
-            Current = new CatalogResult(catalog.Plugins.Count == 0 ? CatalogOutcome.FormatTooNew : CatalogOutcome.Ok, catalog, at);
+            Current = new CatalogResult(catalog.Plugins.Count == 0 ? CatalogOutcome.NoStoreForVersion : CatalogOutcome.Fresh, catalog, at);
             Raise();
         }
         _timer = dispatcher.CreateTimer();
@@ -551,7 +550,7 @@ public sealed class StoreService
         // is not retried until the next day.
         _settings.Update(s => s.Store.LastBackgroundCheck = DateTimeOffset.Now);
         var refreshed = await RefreshAsync(true);
-        if (refreshed.Outcome != CatalogOutcome.Ok) return;
+        if (refreshed.Outcome != CatalogOutcome.Fresh) return;
         var updates = Updates;
         var keys = StoreStatus.UpdateKeys(updates);
         // The notification goes out only when the set of update keys differs from the last one

@@ -124,7 +124,7 @@ public sealed partial class UpdateService : ObservableObject
 			{
 				_feedback.Notify(Severity.Info, Loc.Get("Notify_UpdateAvailable_Title"), Loc.Format("Notify_UpdateAvailable_Message", version),
 					new FeedbackAction(Loc.Get("Notify_UpdateAvailable_Action"), () => { _window.Value.NavigateTo("settings"); return DownloadAsync(); }),
-					navigationTarget: "page:settings");
+					actionRoute: "page:settings");
 			}
 		}
 		catch (Exception ex)

@@ -92,10 +92,10 @@ public sealed class UpgradeService
 
     /// <summary>The page is offered once: on the first run that finds 5 here.</summary>
     public bool ShouldOffer =>
-        State.State is UpgradeState.Waiting && !_settings.Current.Startup.FirstRunCompleted && FiveXHere;
+        State.State is UpgradeState.NotStarted && !_settings.Current.Startup.FirstRunCompleted && FiveXHere;
 
     /// <summary>The page was left part way: shown again from the top.</summary>
-    public bool ShouldResume => State.State is UpgradeState.Resume;
+    public bool ShouldResume => State.State is UpgradeState.InProgress;
 
     /// <summary>True while a pass is bringing tools over.</summary>
     public bool IsRunning => _busy;
@@ -111,7 +111,7 @@ public sealed class UpgradeService
     {
         // The catalog, when there is one, decides the id and name of each tool; KnownIds is
         // consulted only when this returns no catalog.
-        CatalogResult result = await _store.RefreshAsync();
+        CatalogResult result = await _store.RefreshAsync(force: false);
         StoreCatalog catalog = result.Catalog;
         List<UpgradeTool> tools = [];
 
@@ -157,7 +157,7 @@ public sealed class UpgradeService
             line = Loc.Get("Upgrade_Brings_Default");
         }
 
-        return new(id, name, entry, line, IsPatreon: id == PatreonId);
+        return new(id, name, entry, line, NeedsKeys: id == PatreonId);
     }
 
     /// <summary>The page's "Keep My History": what was chosen, and in Artist Assistant 6 too.</summary>
@@ -180,7 +180,7 @@ public sealed class UpgradeService
     {
         _settings.Update(s =>
         {
-            s.Upgrade.State = UpgradeState.Resume;
+            s.Upgrade.State = UpgradeState.InProgress;
             UpgradePlan.Resume(s.Upgrade);
         });
         Run();
@@ -247,12 +247,12 @@ public sealed class UpgradeService
                     Raise();
                 }
 
-                if (State.Remove5 is UpgradeRemoveStep.Pending)
+                if (State.Remove5 is UpgradeRemoveStep.Queued)
                 {
                     UpgradeRemoveStep decision = UpgradePlan.RemoveDecision(State);
                     // A decision already made (Kept, Done and so on) is saved as it stands; only
                     // one still Pending runs the uninstaller.
-                    decision = decision is UpgradeRemoveStep.Pending ? await RemoveFiveXAsync() : decision;
+                    decision = decision is UpgradeRemoveStep.Queued ? await RemoveFiveXAsync() : decision;
                     _settings.Update(s => s.Upgrade.Remove5 = decision);
                     Raise();
                 }
@@ -274,7 +274,7 @@ public sealed class UpgradeService
     {
         // A tool already Fetched on an earlier pass skips the download and goes straight to
         // importing.
-        if (UpgradePlan.Step(State, id) is UpgradeToolStep.Pending)
+        if (UpgradePlan.Step(State, id) is UpgradeToolStep.Queued)
         {
             // With no catalog loaded, Find would have nothing to search, so a forced refresh comes
             // first.
@@ -296,14 +296,14 @@ public sealed class UpgradeService
 
             // Both outcomes count as installed; any other outcome fails the tool without trying
             // the import.
-            if (outcome is not (StoreOutcome.Updated or StoreOutcome.UpdatedAfterRestart))
+            if (outcome is not (StoreOutcome.Installed or StoreOutcome.UpdatedAfterRestart))
             {
                 return (UpgradeToolStep.Failed, null);
             }
 
             // Saved at once, so a pass that stops after this point resumes from the import rather
             // than downloading again.
-            _settings.Update(s => s.Upgrade.Steps[id] = UpgradeToolStep.Fetched);
+            _settings.Update(s => s.Upgrade.Steps[id] = UpgradeToolStep.Importing);
         }
 
         SetActivity(id, UpgradeActivity.Importing, 1);
@@ -319,7 +319,7 @@ public sealed class UpgradeService
             // && binds tighter than ||, so Running only counts once the plugin also has an
             // importer.
             if (runtime is { State: PluginState.Running } && _host.HasLegacyImporter(runtime) ||
-                runtime is { State: PluginState.Broken or PluginState.Removed })
+                runtime is { HasProblem: true } or { IsRemoved: true })
             {
                 break;
             }
@@ -338,7 +338,7 @@ public sealed class UpgradeService
         LegacyImportResult result = await _host.ImportLegacyAsync(runtime, null);
         return result.Error is not null || result.WasCancelled
             ? (UpgradeToolStep.Failed, null)
-            : (UpgradeToolStep.Done, result.Summary ?? Loc.Get("Upgrade_NothingToBring"));
+            : (UpgradeToolStep.Imported, result.Summary ?? Loc.Get("Upgrade_NothingToBring"));
     }
 
     private void SetActivity(string id, UpgradeActivity activity, double fraction)
@@ -367,14 +367,14 @@ public sealed class UpgradeService
         if (Install.IsRunning is true)
         {
             // Left running by the user: not removed while 5 is still in use.
-            return UpgradeRemoveStep.Failed;
+            return UpgradeRemoveStep.Held;
         }
 
         // Cleared in finally, so the page stops showing removal even when the uninstaller throws.
         SetRemoving(true);
         try
         {
-            return await Install.UninstallAsync() ? UpgradeRemoveStep.Done : UpgradeRemoveStep.Failed;
+            return await Install.UninstallAsync(default) ? UpgradeRemoveStep.Done : UpgradeRemoveStep.Held;
         }
         finally
         {
@@ -406,7 +406,7 @@ public sealed class UpgradeService
 
         // Starts as Failed, so a 5 that is still running, or whose state is unknown, is recorded
         // as Failed and not Done.
-        UpgradeRemoveStep result = UpgradeRemoveStep.Failed;
+        UpgradeRemoveStep result = UpgradeRemoveStep.Held;
         if (Install.CanRemove is false)
         {
             result = UpgradeRemoveStep.Kept;
@@ -416,7 +416,7 @@ public sealed class UpgradeService
             SetRemoving(true);
             try
             {
-                result = await Install.UninstallAsync() ? UpgradeRemoveStep.Done : UpgradeRemoveStep.Failed;
+                result = await Install.UninstallAsync(default) ? UpgradeRemoveStep.Done : UpgradeRemoveStep.Held;
             }
             finally
             {
@@ -450,7 +450,7 @@ public sealed class UpgradeService
     /// <summary>Done with the page: the switch to Artist Assistant 6 is complete.</summary>
     public void Finish()
     {
-        _settings.Update(s => s.Upgrade.State = UpgradeState.Finished);
+        _settings.Update(s => s.Upgrade.State = UpgradeState.Done);
         UpdateReminders();
     }
 
@@ -465,13 +465,13 @@ public sealed class UpgradeService
     /// <summary>"Start Fresh": not brought over after all, but still reminded how.</summary>
     public void StartFresh()
     {
-        _settings.Update(s => s.Upgrade.State = UpgradeState.Fresh);
+        _settings.Update(s => s.Upgrade.State = UpgradeState.FreshStart);
         UpdateReminders();
     }
 
     /// <summary>The user closed the whole window: the page is not offered again.</summary>
     public void Dismiss()
-        => _settings.Update(s => s.Upgrade.State = UpgradeState.Finished);
+        => _settings.Update(s => s.Upgrade.State = UpgradeState.Done);
 
     /// <summary>
     /// Puts the reminder bar back on Home and Plugins while it should be there, and takes it
@@ -490,7 +490,7 @@ public sealed class UpgradeService
 
         // Only a Fresh start is checked against the plugins here, and only by KnownIds; a 5 folder
         // missing from that table keeps the reminder up.
-        if (State.State is UpgradeState.Fresh && Scan.Tools.Count > 0 &&
+        if (State.State is UpgradeState.FreshStart && Scan.Tools.Count > 0 &&
             Scan.Tools.All(t => KnownIds.TryGetValue(t, out string id) &&
                 _host.Find(id) is { IsRemoved: false }))
         {
@@ -505,7 +505,7 @@ public sealed class UpgradeService
                 Message: Loc.Get("Upgrade_LaterBar_Message"),
                 Action: Loc.Get("Upgrade_Continue"),
                 Resume: true),
-            UpgradeState.Fresh when FiveXHere => (
+            UpgradeState.FreshStart when FiveXHere => (
                 Title: Loc.Get("Upgrade_FreshBar_Title"),
                 Message: Loc.Get("Upgrade_FreshBar_Message"),
                 Action: Loc.Get("Upgrade_Start"),
@@ -529,7 +529,7 @@ public sealed class UpgradeService
     }
 
     /// <summary>Whether the reminder's button has anything to do.</summary>
-    public bool CanContinue => State.State is UpgradeState.Later or UpgradeState.Fresh && FiveXHere;
+    public bool CanContinue => State.State is UpgradeState.Later or UpgradeState.FreshStart && FiveXHere;
 
     /// <summary>Continue: the page does one thing, depending on how it was left.</summary>
     public void Show(bool resume)

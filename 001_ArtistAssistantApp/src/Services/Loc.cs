@@ -1,0 +1,28 @@
+using System.Globalization;
+using Microsoft.Windows.ApplicationModel.Resources;
+
+namespace ArtistAssistant.App.Services;
+
+/// <summary>The app's own strings (Strings/en-US/Resources.resw). As with a plugin's strings, a key with
+/// no value, or resources that can't be loaded, comes back bracketed: "[Key]".</summary>
+public static class Loc
+{
+    private static readonly ResourceLoader? Loader = CreateLoader();
+
+    public static string Get(string key)
+    {
+        string? value = null;
+        try { value = Loader?.GetString(key); }
+        catch (Exception) { }
+        return string.IsNullOrEmpty(value) ? $"[{key}]" : value;
+    }
+
+    public static string Format(string key, params object[] args)
+        => string.Format(CultureInfo.CurrentCulture, Get(key), args);
+
+    private static ResourceLoader? CreateLoader()
+    {
+        try { return new ResourceLoader(); }
+        catch (Exception) { return null; }
+    }
+}
