@@ -4,10 +4,11 @@ using Microsoft.Windows.ApplicationModel.Resources;
 namespace ArtistAssistant.App.Services;
 
 /// <summary>The app's own strings (Strings/en-US/Resources.resw). As with a plugin's strings, a key with
-/// no value, or resources that can't be loaded, comes back bracketed: "[Key]".</summary>
+/// no value, or resources that can't be loaded, comes back bracketed: "[Key]". Off Windows (the tests) there are
+/// no resources to load, and no WinRT to ask.</summary>
 public static class Loc
 {
-    private static readonly ResourceLoader? Loader = CreateLoader();
+    private static readonly ResourceLoader? Loader = OperatingSystem.IsWindows() ? CreateLoader() : null;
 
     public static string Get(string key)
     {
