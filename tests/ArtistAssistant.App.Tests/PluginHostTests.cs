@@ -221,14 +221,4 @@ public sealed class PluginHostTests : IDisposable
     {
         protected override object? Invoke(MethodInfo? targetMethod, object?[]? args) => null;
     }
-
-    private sealed class Quiet : IWindowsNotifications, ISoundPlayer
-    {
-        public event EventHandler<WindowsNotificationInvokedEventArgs>? Invoked { add { } remove { } }
-        public void Register() { }
-        public void Show(NotificationRecord record, bool withSound) { }
-        public void ShowStillRunning() { }
-        public void HandleLaunchActivation() { }
-        public void PlayNotification() { }
-    }
 }

@@ -90,16 +90,17 @@ sealed class StoreRig : IDisposable
         Server.Dispose();
         Dir.Dispose();
     }
+}
 
-    sealed class Quiet : IWindowsNotifications, ISoundPlayer
-    {
-        public event EventHandler<WindowsNotificationInvokedEventArgs>? Invoked { add { } remove { } }
-        public void Register() { }
-        public void Show(NotificationRecord record, bool withSound) { }
-        public void ShowStillRunning() { }
-        public void HandleLaunchActivation() { }
-        public void PlayNotification() { }
-    }
+/// <summary>Windows notifications and sound that go nowhere.</summary>
+sealed class Quiet : IWindowsNotifications, ISoundPlayer
+{
+    public event EventHandler<WindowsNotificationInvokedEventArgs>? Invoked { add { } remove { } }
+    public void Register() { }
+    public void Show(NotificationRecord record, bool withSound) { }
+    public void ShowStillRunning() { }
+    public void HandleLaunchActivation() { }
+    public void PlayNotification() { }
 }
 
 /// <summary>A window that is never shown: it records where it was sent and whether it quit for an update.</summary>
