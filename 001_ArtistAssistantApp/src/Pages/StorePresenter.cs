@@ -191,6 +191,21 @@ public static class StorePresenter {
 	public static void SetWrapperTooltip(Border wrapper, string? tooltip) =>
 		ToolTipService.SetToolTip(wrapper, tooltip);
 
+	/// <summary>A card's or update row's action area: the progress while the plugin is busy, else its action.</summary>
+	public static void ShowActionOrProgress(StoreService store, StoreEntry entry, StorePluginState state,
+		Border wrapper, Button button, StoreProgress progress) {
+		var busy = Busy(store, entry);
+		progress.Visibility = busy is null ? Visibility.Collapsed : Visibility.Visible;
+		wrapper.Visibility = busy is null ? Visibility.Visible : Visibility.Collapsed;
+		if (busy is not null) {
+			progress.Update(busy);
+			return;
+		}
+		var action = Action(store, entry, state, detail: false);
+		ActionButton(action, button);
+		SetWrapperTooltip(wrapper, action.Enabled ? null : action.Tooltip);
+	}
+
 	/// <summary>The spec is already in the Tag, so the handler takes nothing and cannot capture
 	/// the wrong plugin.</summary>
 	public static void Hook(Button button) {
