@@ -7,9 +7,7 @@ namespace ArtistAssistant.App.Controls;
 /// The toast stack in the window's bottom-right corner, newest at the bottom.
 public sealed partial class ToastHost : StackPanel
 {
-    private readonly List<ToastCard> _cards = [];
-
-    public IReadOnlyList<ToastCard> Cards => _cards;
+    public IReadOnlyList<ToastCard> Cards => [.. Children.OfType<ToastCard>()];
 
     public ToastHost()
     {
@@ -23,8 +21,7 @@ public sealed partial class ToastHost : StackPanel
     public void Show(ToastModel model)
     {
         var card = new ToastCard(model);
-        card.Dismissed += (_, _) => { _cards.Remove(card); Children.Remove(card); };
-        _cards.Add(card);
+        card.Dismissed += (_, _) => Children.Remove(card);
         Children.Add(card);
     }
 }
