@@ -29,10 +29,10 @@ public sealed class PluginHostTests : IDisposable
         if (Directory.Exists(PluginHost.BundledFolder)) Directory.Delete(PluginHost.BundledFolder, true);
     }
 
-    private async Task<PluginHost> StartHost()
+    private async Task<PluginHost> StartHost(bool safeMode = true)
     {
         _settings = new SettingsService(new SettingsStore(Path.Combine(_root, "settings.json")), NullLogger<SettingsService>.Instance);
-        if (!_settings.Current.Plugins.SafeMode) _settings.Update(s => s.Plugins.SafeMode = true);
+        if (_settings.Current.Plugins.SafeMode != safeMode) _settings.Update(s => s.Plugins.SafeMode = safeMode);
         var store = new NotificationStore(Path.Combine(_root, "notifications.json"));
         _feedback = new FeedbackService(_settings, store, new Quiet(), new Quiet(),
             new Lazy<IAppWindow>(() => throw new InvalidOperationException("no window here")), NullLogger<FeedbackService>.Instance);
@@ -149,6 +149,35 @@ public sealed class PluginHostTests : IDisposable
         var afterUninstall = await StartHost();
         Assert.Empty(afterUninstall.Plugins);
         Assert.True(afterUninstall.IsBundled(Id));
+    }
+
+    [Fact]
+    public async Task TheAppsBuildOutputBundlesTheNotesPluginAndANewInstallStartsWithIt()
+    {
+        var output = typeof(PluginHostTests).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().Single(a => a.Key == "AppOutDir").Value!;
+        foreach (var file in Directory.EnumerateFiles(Path.Combine(output, "BundledPlugins"), "*", SearchOption.AllDirectories))
+        {
+            var copy = Path.Combine(PluginHost.BundledFolder, Path.GetRelativePath(Path.Combine(output, "BundledPlugins"), file));
+            Directory.CreateDirectory(Path.GetDirectoryName(copy)!);
+            File.Copy(file, copy);
+        }
+
+        var notes = Assert.Single((await StartHost()).Plugins);
+
+        Assert.Equal("com.artistassistant.notes", notes.Id);
+        Assert.True(File.Exists(notes.Installed.EntryAssemblyPath));
+    }
+
+    [Fact]
+    public async Task WithLoadOnStartupAnEnabledPluginIsActivatedAtStart()
+    {
+        await Install(await StartHost(), Package("1.0.0"));
+
+        var p = Assert.Single((await StartHost(safeMode: false)).Plugins);
+
+        // Activation needs the app's window, which isn't here: the host tried, so the plugin is no longer Off.
+        Assert.True(_settings.Current.Plugins.LoadOnStartup);
+        Assert.NotEqual(PluginState.Off, p.State);
     }
 
     [Fact]

@@ -141,6 +141,7 @@ public sealed partial class PluginHost
         }
         else
         {
+            foreach (var p in enabled) p.State = PluginState.NotLoaded;
             var done = 0;
             foreach (var p in enabled)
             {
