@@ -59,11 +59,15 @@ public sealed class UpgradeTests : IDisposable
         Assert.Equal(UpgradeRemoveStep.Held, State.Remove5);
         Assert.True(File.Exists(Path.Combine(_install, "installed.txt")));
 
-        // After a restart the page picks up where it stopped, and the held removal is weighed again.
+        // After a restart the page picks up where it stopped: the plugin is already installed, so the tool goes on to
+        // its import (which again can't run here), and the held removal is weighed again.
         var again = Upgrade();
         Assert.True(again.ShouldResume);
+        var importing = false;
+        _rig.Settings.Changed += (_, e) => importing |= UpgradePlan.Step(e.Current.Upgrade, Moodboard) == UpgradeToolStep.Importing;
         again.Resume();
         await PassAsync(again);
+        Assert.True(importing);
         Assert.Equal(UpgradeToolStep.Failed, UpgradePlan.Step(State, Moodboard));
         Assert.Equal(UpgradeRemoveStep.Held, State.Remove5);
     }

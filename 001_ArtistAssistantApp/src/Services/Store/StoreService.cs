@@ -278,7 +278,7 @@ public sealed class StoreService
             try
             {
                 var plan = _host.Catalog.Plan(package);
-                result = plan.Kind is InstallKind.Update or InstallKind.Downgrade && plan.Existing?.State.PendingRemoval != true
+                result = plan.Kind is InstallKind.Update or InstallKind.Downgrade or InstallKind.SameVersion && plan.Existing?.State.PendingRemoval != true
                     ? StoreOutcome.Installed
                     : (await _host.InstallAsync(plan, null, cancellationToken, "store")).RestartRequired ? StoreOutcome.UpdatedAfterRestart : StoreOutcome.Installed;
             }
