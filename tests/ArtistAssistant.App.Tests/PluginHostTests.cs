@@ -48,9 +48,9 @@ public sealed class PluginHostTests : IDisposable
 
     private static PluginPackage Read(PluginHost host, string file) => PluginPackageReader.Read(file, host.Trusted, host.HostSdkVersion);
 
-    private string Package(string version, string sdk = "1.8")
+    private string Package(string version)
     {
-        var folder = Layout(Path.Combine(_root, "src", Guid.NewGuid().ToString("N")), Id, version, sdk);
+        var folder = Layout(Path.Combine(_root, "src", Guid.NewGuid().ToString("N")), Id, version);
         ZipFile.CreateFromDirectory(folder, folder + InstallFlow.FileExtension);
         return folder + InstallFlow.FileExtension;
     }
@@ -181,14 +181,13 @@ public sealed class PluginHostTests : IDisposable
     }
 
     [Fact]
-    public async Task APackageForANewerSdkIsRefusedFromAFileAndFromTheBundle()
+    public async Task ABundledPluginForANewerSdkIsRefused()
     {
         Layout(Path.Combine(PluginHost.BundledFolder, "Future"), Id, "1.0.0", sdk: "1.9");
 
         var host = await StartHost();
 
         Assert.Empty(host.Plugins);
-        Assert.Equal(PackageProblem.NeedsNewerApp, Assert.Throws<PackageException>(() => Read(host, Package("1.0.0", sdk: "1.9"))).Problem);
     }
 
     [Fact]

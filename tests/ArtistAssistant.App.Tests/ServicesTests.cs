@@ -30,6 +30,10 @@ public sealed class ServicesTests : IDisposable
     }
 
     [Fact]
+    public void AMissingStringComesBackAsItsOwnKey() =>
+        Assert.Equal("Upgrade_Brings_NoSuchTool", Loc.Get("Upgrade_Brings_NoSuchTool"));
+
+    [Fact]
     public void ASaveThatFailsRaisesSaveFailedAndKeepsTheValues()
     {
         var blocker = Path.Combine(_root, "not-a-folder");

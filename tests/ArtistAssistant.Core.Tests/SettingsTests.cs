@@ -51,6 +51,17 @@ public class SettingsTests
     }
 
     [Fact]
+    public void HandEditedNonIntSchemaVersionLoadsAsSchemaOne()
+    {
+        using var dir = new TempDir();
+        File.WriteAllText(dir["settings.json"], """{ "schemaVersion": 1.5 }""");
+
+        var result = new SettingsStore(dir["settings.json"]).Load();
+
+        Assert.Equal((1, null), (result.FileVersion, result.Problem));
+    }
+
+    [Fact]
     public void ResetAndRestoreKeepWhatBelongsToThisPc()
     {
         var s = new AppSettings();

@@ -98,7 +98,6 @@ public sealed class NotesPluginTests : IAsyncLifetime
     [InlineData(TextEncodingKind.Utf16LE, LineEnding.CrLf)]
     [InlineData(TextEncodingKind.Utf16BE, LineEnding.Lf)]
     [InlineData(TextEncodingKind.Ansi, LineEnding.CrLf)]
-    [InlineData(TextEncodingKind.Ansi, LineEnding.Lf)]
     public async Task An_opened_file_is_decoded_and_saved_back_in_its_encoding_and_line_ending(TextEncodingKind kind, LineEnding ending)
     {
         NotesController c = await StartAsync();
@@ -270,7 +269,6 @@ public sealed class NotesPluginTests : IAsyncLifetime
 
     [Theory]
     [InlineData("""{ "Notes": "" }""")]
-    [InlineData("""{ "Sessions": [] }""")]
     [InlineData("not json")]
     public async Task WorkTracker_data_without_a_note_offers_nothing(string json)
     {

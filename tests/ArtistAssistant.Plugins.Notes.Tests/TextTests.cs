@@ -33,4 +33,13 @@ public sealed class TextTests
         Assert.Equal(4, TextFileCodec.LineCount(text));
         Assert.Equal((7, 0, text.Length), (TextFileCodec.LineStart(text, 3), TextFileCodec.LineStart(text, 1), TextFileCodec.LineStart(text, 9)));
     }
+
+    [Fact]
+    public void Only_CR_LF_and_CRLF_break_lines_so_a_form_feed_survives_open_and_save()
+    {
+        byte[] file = "page one\fpage two\u2028three\r\nfour"u8.ToArray();
+        DecodedText decoded = TextFileCodec.Decode(file, 1252, LineEnding.Lf);
+        Assert.Equal("page one\fpage two\u2028three\rfour", decoded.Text);
+        Assert.Equal(file, TextFileCodec.Encode(decoded.Text, decoded.Encoding, decoded.LineEnding, 1252));
+    }
 }

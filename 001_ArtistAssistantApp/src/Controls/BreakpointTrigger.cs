@@ -42,7 +42,7 @@ public sealed class BreakpointTrigger : StateTriggerBase
 
     private void Update()
     {
-        // With no layout service instance the trigger treats the width as Standard and never
+        // With no layout service instance the trigger treats the width as Expanded and never
         // updates again.
         var current = LayoutService.Instance?.Current ?? Breakpoint.Expanded;
         // The check compares enum order, so it relies on Breakpoint values rising from narrow to

@@ -59,7 +59,7 @@ public static class PageLayout
 
     private static void Apply(FrameworkElement el, PagePadding mode)
     {
-        // With no LayoutService the padding is computed for Wide, so a host built before the
+        // With no LayoutService the padding is computed for Expanded, so a host built before the
         // service exists gets 40 on each side.
         Thickness t = PaddingFor(mode, Services.LayoutService.Instance?.Current ?? Sdk.Breakpoint.Expanded);
         // Panels and controls take the value as inner Padding; any other element falls back to

@@ -15,13 +15,10 @@ public sealed partial class ToastCard : UserControl
 {
     private DispatcherQueueTimer? _timer;
 
-    public ToastModel Model { get; }
-
     public event EventHandler? Dismissed;
 
     public ToastCard(ToastModel model)
     {
-        Model = model;
         var res = Application.Current.Resources;
         var (_, bg, border, _) = SeverityMap.Tokens(model.Severity);
 

@@ -840,7 +840,7 @@ public sealed partial class UpgradePage : Page
         if (state.Remove5 == UpgradeRemoveStep.Kept) list.Children.Add(SummaryRow(Severity.Warning, Loc.Get("Upgrade_FiveXName"), Loc.Get("Upgrade_RemoveKept")));
         Card.Children.Add(list);
 
-        // Skipped means the old version stays installed with no decision yet, so the choice to
+        // Held means the old version stays installed with no decision yet, so the choice to
         // keep or remove it is offered here.
         if (state.Remove5 == UpgradeRemoveStep.Held)
         {

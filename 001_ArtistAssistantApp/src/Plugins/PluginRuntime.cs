@@ -37,7 +37,7 @@ public sealed class PluginRuntime
     /// <summary>Why the plugin is <see cref="PluginState.Failed"/>.</summary>
     public string? FailureReason { get; internal set; }
 
-    /// <summary>Why the plugin is <see cref="PluginState.Failed"/>.</summary>
+    /// <summary>Why the plugin is <see cref="PluginState.Failed"/> or <see cref="PluginState.Crashed"/>.</summary>
     public Exception? Error { get; internal set; }
 
     /// <summary>

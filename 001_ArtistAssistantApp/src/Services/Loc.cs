@@ -3,8 +3,8 @@ using Microsoft.Windows.ApplicationModel.Resources;
 
 namespace ArtistAssistant.App.Services;
 
-/// <summary>The app's own strings (Strings/en-US/Resources.resw). As with a plugin's strings, a key with
-/// no value, or resources that can't be loaded, comes back bracketed: "[Key]". Off Windows (the tests) there are
+/// <summary>The app's own strings (Strings/en-US/Resources.resw). Unlike a plugin's strings, a key with
+/// no value, or resources that can't be loaded, comes back as the key itself. Off Windows (the tests) there are
 /// no resources to load, and no WinRT to ask.</summary>
 public static class Loc
 {
@@ -12,10 +12,8 @@ public static class Loc
 
     public static string Get(string key)
     {
-        string? value = null;
-        try { value = Loader?.GetString(key); }
-        catch (Exception) { }
-        return string.IsNullOrEmpty(value) ? $"[{key}]" : value;
+        string? value = Loader?.GetString(key);
+        return string.IsNullOrEmpty(value) ? key : value;
     }
 
     public static string Format(string key, params object[] args)

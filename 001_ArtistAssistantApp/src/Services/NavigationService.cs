@@ -2,6 +2,7 @@ using ArtistAssistant.App.Pages;
 using ArtistAssistant.App.Plugins;
 using ArtistAssistant.App.Services.Store;
 using Microsoft.UI.Xaml.Controls;
+using Microsoft.UI.Xaml.Navigation;
 
 namespace ArtistAssistant.App.Services;
 
@@ -16,7 +17,17 @@ public sealed class NavigationService(IMotion motion) : INavigationService
     public bool CanGoBack => _frame?.CanGoBack ?? false;
     public event EventHandler<string>? Navigated;
 
-    public void Attach(Frame frame) => _frame = frame;
+    public void Attach(Frame frame)
+    {
+        _frame = frame;
+        // A back navigation made on the frame itself (a page's own Frame.GoBack) moves the history too.
+        frame.Navigated += (_, e) =>
+        {
+            if (e.NavigationMode != NavigationMode.Back || _history.Count == 0) return;
+            CurrentKey = _history.Pop();
+            Navigated?.Invoke(this, CurrentKey);
+        };
+    }
 
     /// <summary>The page a key opens, or null for a key no page answers to.</summary>
     public static Type? PageFor(string key) => key switch
@@ -45,7 +56,5 @@ public sealed class NavigationService(IMotion motion) : INavigationService
     {
         if (_frame is not { CanGoBack: true } || _history.Count == 0) return;
         _frame.GoBack();
-        CurrentKey = _history.Pop();
-        Navigated?.Invoke(this, CurrentKey);
     }
 }

@@ -125,10 +125,11 @@ public sealed class SettingsStore
                 return new SettingsLoadResult(new(), 0, backup, "damaged");
             }
 
-            // A missing or non-numeric schemaVersion counts as schema 1, the schema before
-            // versioning. A number that is not an int, such as 1.5, throws from GetValue.
+            // A missing or non-numeric schemaVersion, or a number that is not an int such as 1.5,
+            // counts as schema 1, the schema before versioning.
             int version = root["schemaVersion"]?.GetValueKind() == JsonValueKind.Number
-                ? root["schemaVersion"]!.GetValue<int>()
+                && root["schemaVersion"]!.AsValue().TryGetValue(out int number)
+                ? number
                 : 1;
             string? backupPath = null;
             string? backedUpFor = null;

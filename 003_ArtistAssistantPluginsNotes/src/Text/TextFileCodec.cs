@@ -1,4 +1,5 @@
 using System.Text;
+using System.Text.RegularExpressions;
 
 namespace ArtistAssistant.Plugins.Notes.Text;
 
@@ -38,7 +39,10 @@ public static class TextFileCodec
         return i + 1 < text.Length && text[i + 1] == '\n' ? LineEnding.CrLf : LineEnding.Cr;
     }
 
-    private static string ToEditor(string text) => text.ReplaceLineEndings("\r");
+    private static string ToEditor(string text) => ReplaceLineBreaks(text, "\r");
+
+    /// <summary>Only CR LF, LF and CR: string.ReplaceLineEndings would also break at form feed, NEL, U+2028 and U+2029.</summary>
+    private static string ReplaceLineBreaks(string text, string ending) => Regex.Replace(text, "\r\n|\r|\n", ending);
 
     public static bool FitsAnsi(string text, int ansiCodePage)
     {
@@ -49,7 +53,7 @@ public static class TextFileCodec
 
     public static byte[] Encode(string text, TextEncodingKind encoding, LineEnding lineEnding, int ansiCodePage)
     {
-        string body = text.ReplaceLineEndings(lineEnding switch { LineEnding.Lf => "\n", LineEnding.Cr => "\r", _ => "\r\n" });
+        string body = ReplaceLineBreaks(text, lineEnding switch { LineEnding.Lf => "\n", LineEnding.Cr => "\r", _ => "\r\n" });
         Encoding enc = encoding switch
         {
             TextEncodingKind.Utf8Bom => new UTF8Encoding(true),

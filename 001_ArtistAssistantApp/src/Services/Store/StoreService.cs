@@ -360,7 +360,7 @@ public sealed class StoreService
             // A fresh install always goes through consent, even with no permissions; an update
             // does only when it adds some.
             var needsApproval = !update || newPermissions.Count > 0;
-            // Consenting while permissions wait for approval, otherwise straight to installing.
+            // WaitingForOk while permissions wait for approval, otherwise straight to installing.
             op.Step = needsApproval ? StoreStep.WaitingForOk : StoreStep.Installing;
             Raise();
             await _installGate.WaitAsync();

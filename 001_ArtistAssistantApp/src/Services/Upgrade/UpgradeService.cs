@@ -222,8 +222,8 @@ public sealed class UpgradeService
                 for (string id = UpgradePlan.NextTool(State); id is not null; id = UpgradePlan.NextTool(State))
                 {
                     (UpgradeToolStep step, string summary) = await BringOverAsync(id);
-                    // Overwrites the Fetched step that BringOverAsync may have saved, with the
-                    // final Done or Failed.
+                    // Overwrites the Importing step that BringOverAsync may have saved, with the
+                    // final Imported or Failed.
                     _settings.Update(s => s.Upgrade.Steps[id] = step);
                     if (summary is not null)
                     {
@@ -251,7 +251,7 @@ public sealed class UpgradeService
                 {
                     UpgradeRemoveStep decision = UpgradePlan.RemoveDecision(State);
                     // A decision already made (Kept, Done and so on) is saved as it stands; only
-                    // one still Pending runs the uninstaller.
+                    // one still Queued runs the uninstaller.
                     decision = decision is UpgradeRemoveStep.Queued ? await RemoveFiveXAsync() : decision;
                     _settings.Update(s => s.Upgrade.Remove5 = decision);
                     Raise();
@@ -272,7 +272,7 @@ public sealed class UpgradeService
     /// <summary>Fetches a store tool, then asks its own importer to carry its own 5 folder over.</summary>
     private async Task<(UpgradeToolStep, string Summary)> BringOverAsync(string id)
     {
-        // A tool already Fetched on an earlier pass skips the download and goes straight to
+        // A tool left at Importing by an earlier pass skips the download and goes straight to
         // importing.
         if (UpgradePlan.Step(State, id) is UpgradeToolStep.Queued)
         {
@@ -404,8 +404,8 @@ public sealed class UpgradeService
             return;
         }
 
-        // Starts as Failed, so a 5 that is still running, or whose state is unknown, is recorded
-        // as Failed and not Done.
+        // Starts as Held, so a 5 that is still running, or whose state is unknown, is recorded
+        // as Held and not Done.
         UpgradeRemoveStep result = UpgradeRemoveStep.Held;
         if (Install.CanRemove is false)
         {
@@ -424,7 +424,7 @@ public sealed class UpgradeService
             }
         }
 
-        // Saved even as Failed, which replaces any Pending answer the end of a pass would have
+        // Saved even as Held, which replaces any Queued answer the end of a pass would have
         // acted on.
         _settings.Update(s => s.Upgrade.Remove5 = result);
 
