@@ -155,9 +155,10 @@ public sealed class PluginHostTests : IDisposable
     public async Task TheAppsBuildOutputBundlesTheNotesPluginAndANewInstallStartsWithIt()
     {
         var output = typeof(PluginHostTests).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().Single(a => a.Key == "AppOutDir").Value!;
-        foreach (var file in Directory.EnumerateFiles(Path.Combine(output, "BundledPlugins"), "*", SearchOption.AllDirectories))
+        var bundled = Path.Combine(output, "BundledPlugins");
+        foreach (var file in Directory.EnumerateFiles(bundled, "*", SearchOption.AllDirectories))
         {
-            var copy = Path.Combine(PluginHost.BundledFolder, Path.GetRelativePath(Path.Combine(output, "BundledPlugins"), file));
+            var copy = Path.Combine(PluginHost.BundledFolder, Path.GetRelativePath(bundled, file));
             Directory.CreateDirectory(Path.GetDirectoryName(copy)!);
             File.Copy(file, copy);
         }
