@@ -1,4 +1,5 @@
 using System.Globalization;
+using System.Runtime.InteropServices;
 using Microsoft.Windows.ApplicationModel.Resources;
 
 namespace ArtistAssistant.App.Services;
@@ -12,7 +13,10 @@ public static class Loc
 
     public static string Get(string key)
     {
-        string? value = Loader?.GetString(key);
+        string? value;
+        // GetString throws for a key the resources don't hold (ERROR_MRM_NAMED_RESOURCE_NOT_FOUND).
+        try { value = Loader?.GetString(key); }
+        catch (COMException ex) when (ex.HResult == unchecked((int)0x80073B17)) { value = null; }
         return string.IsNullOrEmpty(value) ? key : value;
     }
 
