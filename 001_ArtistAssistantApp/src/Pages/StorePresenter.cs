@@ -28,11 +28,11 @@ public static class StorePresenter {
 	public static string Short(SemVersion v) => v.Patch == 0 && v.Prerelease is null
 											  ? $"{v.Major}.{v.Minor}" : v.ToString();
 
-	/// <summary>StateOf, except that an Incompatible listing that is already installed
-	/// shows as Installed or Disabled.</summary>
+	/// <summary>StateOf, except that a NeedsNewerApp listing that is already installed
+	/// shows as Installed or InstalledOff.</summary>
 	public static StorePluginState Shown(StoreService store, StoreEntry entry) {
 		var state = store.StateOf(entry);
-		// Only Incompatible is looked at again. An installed copy still runs, so it shows its own
+		// Only NeedsNewerApp is looked at again. An installed copy still runs, so it shows its own
 		// state and not the warning.
 		if (state != StorePluginState.NeedsNewerApp) return state;
 		var info = store.InstalledInfoOf(entry.Id);
