@@ -429,6 +429,12 @@ public sealed class InstallFlow
             await session.Completion;
             return InstallFlowResult.Failed;
         }
+        catch
+        {
+            // Any other exception still goes up as Failed, but the installing dialog is closed first.
+            session.Close("failed");
+            throw;
+        }
 
         // Closed and awaited before the toast, so the toast never appears while the dialog is
         // still on screen.
