@@ -242,7 +242,7 @@ public sealed class FeedbackService : IFeedbackService
                 {
                     // Only the banner that set the current update may clear it; disposing an older
                     // handle after a newer ShowBanner call leaves the newer update in place.
-                    if (_updateReady != ready) return;
+                    if (!ReferenceEquals(_updateReady, ready)) return;
                     _updateReady = null;
                     RenderRestartBanners();
                 });
