@@ -228,9 +228,9 @@ public sealed class ThemeService : IThemeService
             yield return own;
         }
 
-        // Only the Default and Dark theme dictionaries are searched, so a key that exists only
+        // Only the Default, Light and Dark theme dictionaries are searched, so a key that exists only
         // under another theme is never recoloured.
-        foreach (var theme in new[] { "Default", "Dark" })
+        foreach (var theme in new[] { "Default", "Light", "Dark" })
         {
             if (dictionary.ThemeDictionaries.TryGetValue(theme, out var md) &&
                 md is ResourceDictionary themed)
