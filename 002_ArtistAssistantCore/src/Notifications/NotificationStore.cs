@@ -113,7 +113,7 @@ public sealed class NotificationStore
             _logger.LogWarning(ex, "Notification history unreadable; starting empty");
             // The unreadable file is moved aside so the next save doesn't overwrite it.
             try { File.Move(_file, _file + ".damaged", overwrite: true); }
-            catch (IOException) { /* kept in place; starting empty is the fallback */ }
+            catch (Exception moveEx) when (moveEx is IOException or UnauthorizedAccessException) { /* kept in place; starting empty is the fallback */ }
         }
     }
 
