@@ -397,7 +397,7 @@ public sealed class PluginCatalog
                 // too, the app still starts with no plugins.
                 File.Move(StateFile, StateFile + ".damaged", true);
             }
-            catch (IOException)
+            catch (Exception moveEx) when (moveEx is IOException or UnauthorizedAccessException)
             {
             }
 
