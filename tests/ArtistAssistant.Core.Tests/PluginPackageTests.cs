@@ -104,6 +104,11 @@ public class PluginPackageTests
         var noManifest = Pkg.Build(dir["nomanifest.aaplugin"], Pkg.Manifest());
         using (var zip = ZipFile.Open(noManifest, ZipArchiveMode.Update)) zip.GetEntry("manifest.json")!.Delete();
         Assert.Equal(PackageProblem.NotAPlugin, Refused(noManifest).Problem);
+        // The manifest's compressed data is broken, so inflating it fails: a damaged package.
+        var broken = File.ReadAllBytes(Pkg.Build(dir["broken.aaplugin"], Pkg.Manifest()));
+        broken[30 + BitConverter.ToUInt16(broken, 26) + BitConverter.ToUInt16(broken, 28)] = 0xFF;
+        File.WriteAllBytes(dir["broken.aaplugin"], broken);
+        Assert.Equal(PackageProblem.Damaged, Refused(dir["broken.aaplugin"]).Problem);
 
         // Its central directory claims 2 GiB for the last file: refused on the declared size, before any inflating.
         var bomb = File.ReadAllBytes(Pkg.Build(dir["bomb.aaplugin"], Pkg.Manifest(), null, ("data.bin", [0])));

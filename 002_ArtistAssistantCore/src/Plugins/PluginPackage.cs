@@ -75,6 +75,10 @@ public static class PluginPackageReader
             {
                 throw new PackageException(PackageProblem.Damaged, ex.Message);
             }
+            catch (InvalidDataException ex)
+            {
+                throw new PackageException(PackageProblem.Damaged, $"The package is damaged: {ex.Message}");
+            }
 
             // Case-insensitive here, unlike the manifest lookup, because SafeEntries already
             // refuses names that differ only by case.
