@@ -81,7 +81,7 @@ public sealed class NotificationSettings
     public bool DoNotDisturb { get; set; }
 
     /// <summary>The in-window pop-up. Off, a plugin's notices go straight to the tray —
-    /// a window you don't need you don't get told about (`06-titlebar-sticky-updates.md` §2a).</summary>
+    /// a window you don't need you don't get told about.</summary>
     public bool InAppPopups { get; set; } = true;
 
     /// <summary>The Windows toast. Off, notices only accumulate in Notifications.</summary>
@@ -108,7 +108,7 @@ public sealed class PluginHostSettings
     public List<string> DeclinedBundled { get; set; } = [];
 
     /// <summary>The shared bottom bar's order as the user left it — every plugin's id plus
-    /// <see cref="IconRail.HomeId"/>, home first (`05-shell-and-rail.md` §4.4). Empty until
+    /// <see cref="IconRail.HomeId"/>, home first. Empty until
     /// the user first drags; never retroactively pinned over a later-added plugin.</summary>
     public List<string> NavOrder { get; set; } = [];
 }

@@ -5,8 +5,8 @@ namespace ArtistAssistant.Core.Store;
 /// <summary>
 /// What the store remembers per installed plugin — in its own file, deliberately not in
 /// <c>AppSettings</c>. The install confirm persists this *before* it extracts, because
-/// a crash straddling that window must not look like a sideloaded plugin
-/// (<c>04-plugin-store.md</c> §3). Written as one <c>id=version|enabled|signedby|fromstore|pending</c>
+/// a crash straddling that window must not look like a sideloaded plugin.
+/// Written as one <c>id=version|enabled|signedby|fromstore|pending</c>
 /// line per plugin, the same shape as the desktop's registry's.
 /// </summary>
 /// <param name="Version">The installed version. <see cref="StoreStatus.Resolve"/> compares
@@ -14,7 +14,7 @@ namespace ArtistAssistant.Core.Store;
 /// <param name="Enabled">Whether the plugin loads at next launch. A plugin can be installed
 /// and switched off, so enabled is not implied by being present.</param>
 /// <param name="SignedBy">"Artist Assistant" only when the manifest verified under the
-/// official key at install time (<c>04</c> §2); anything else is "File", and nothing that
+/// official key at install time; anything else is "File", and nothing that
 /// says otherwise is ever shown as the official seal.</param>
 /// <param name="FromStore">Whether the store knows this plugin, so a removed store entry
 /// reads as "No longer in the store" rather than looking sideloaded forever.</param>
@@ -33,8 +33,8 @@ public sealed record InstalledInfo(
 /// Update button's disabled reason — from the catalog identity, the installed registry
 /// entry and the running version. Nothing else.
 /// <para/>
-/// No separate "state file" ever holds two states for one plugin, so none can disagree
-/// (<c>04-plugin-store.md</c> §15.12). <c>App.razor</c>'s title bar derives its dot from
+/// No separate "state file" ever holds two states for one plugin, so none can disagree.
+/// <c>App.razor</c>'s title bar derives its dot from
 /// `Updates()`'s count, not a listing of its own.
 /// <para/>
 /// <see cref="Resolve"/>, <see cref="Source"/>, <see cref="Updates"/> and
@@ -76,7 +76,7 @@ public static class StoreStatus
 
         // An installed version newer than this catalog's entry — e.g. a side-loaded build
         // ahead of what's listed — is neither an update nor a downgrade; it just reads
-        // "Installed" (`04` §10.3's table has no row for it; shipped behavior redone plainly).
+        // "Installed".
         if (Source(entry, installed) == InstalledSource.Store &&
             entry.Version.CompareTo(installed.Version) > 0)
         {
@@ -108,7 +108,7 @@ public static class StoreStatus
     /// <summary>
     /// Every catalog entry whose installed state is <see cref="StorePluginState.UpdateAvailable"/>
     /// — the single source for the page's "Update all (N)" banner, the title bar's dot,
-    /// and "N Updates Ready" (`06-titlebar-sticky-updates.md` §1f).
+    /// and "N Updates Ready".
     /// </summary>
     public static IReadOnlyList<StoreEntry> Updates(
         StoreCatalog catalog,
@@ -127,8 +127,8 @@ public static class StoreStatus
 
     /// <summary>
     /// The permissions an update adds over what the installed version already held —
-    /// empty means the updated confirm says "No new permissions requested" (`04` §5.5's
-    /// key rule, redone). Case-/whitespace-sensitive exactly like the desktop's
+    /// empty means the updated confirm says "No new permissions requested".
+    /// Case-/whitespace-sensitive exactly like the desktop's
     /// `Contains` — a manifest rewriting "files.read" with different casing reads as
     /// new, deliberately.
     /// </summary>
@@ -146,7 +146,7 @@ public static class StoreStatus
 
     /// <summary>
     /// The exact set a prompt-once bundled-update queue is keyed by
-    /// (`06-titlebar-sticky-updates.md` §3b.4) — never today's reason count; arrive
+    /// — never today's reason count; arrive
     /// later, it doesn't re-trigger; change while shown, it re-triggers once. Sorted
     /// ordinal so an unordered source can't reorder the key's content.
     /// </summary>

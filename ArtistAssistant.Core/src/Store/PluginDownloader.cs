@@ -15,13 +15,13 @@ namespace ArtistAssistant.Core.Store;
 /// local catalog) or downloaded, its size and SHA-256 are checked against the
 /// catalog, and the package's own signature and manifest are read. The caller
 /// installs the returned package itself — this class does not share one
-/// PluginManager with the loader. Principle 10: every step that can fail ends
+/// PluginManager with the loader. Every step that can fail ends
 /// as DownloadResult, none throws.
 /// </summary>
 public sealed class PluginDownloader
 {
     /// <summary>
-    /// ARCHITECTURE Section 12: the download, the copy into the plugins folder
+    /// The download, the copy into the plugins folder
     /// and the unpack each take about one file's size, hence this factor.
     /// </summary>
     public const int SpaceFactor = 3;
@@ -47,10 +47,10 @@ public sealed class PluginDownloader
         FreeSpace = folder => new DriveInfo(Path.GetPathRoot(Path.GetFullPath(folder))!).AvailableFreeSpace;
     }
 
-    /// <summary>TESTABILITY: test-only switch. ARCHITECTURE Section 12 tests failure on a local catalog, not a default user setting.</summary>
+    /// <summary>Test-only switch: failure is tested on a local catalog, not a default user setting.</summary>
     public bool SimulateNetworkFailure { get; set; }
 
-    /// <summary>TESTABILITY: stands in for a full disk in a unit test; the drive check itself is not unit-testable.</summary>
+    /// <summary>Stands in for a full disk in a unit test; the drive check itself is not unit-testable.</summary>
     public Func<string, long> FreeSpace { get; set; }
 
     public async Task<DownloadResult> DownloadAsync(StoreEntry entry, IProgress<DownloadProgress>? progress = null,
@@ -60,7 +60,7 @@ public sealed class PluginDownloader
         var final = Path.Combine(_downloadsFolder, $"{entry.Id}-{entry.Version}.aaplugin");
         var part = final + ".part";
 
-        // ARCHITECTURE Section 12: the free space is checked before the copy, not
+        // The free space is checked before the copy, not
         // halfway through it.
         var needed = entry.DownloadSize * SpaceFactor;
         // Only names the drive in the NoSpace result; the trailing backslash is dropped so "C:\"
@@ -120,7 +120,7 @@ public sealed class PluginDownloader
         {
             var package = PluginPackageReader.Read(final, _trusted, _hostSdkVersion, cancellationToken);
 
-            // ARCHITECTURE Section 4.3: v6 only ever comes from the official store,
+            // v6 only ever comes from the official store,
             // and the catalog and the package must agree about who it is and what.
             if (package.SignedBy?.Publisher != "Artist Assistant")
                 return Damaged(final, $"{entry.Id}: not signed by Artist Assistant");

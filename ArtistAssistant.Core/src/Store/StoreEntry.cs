@@ -5,7 +5,7 @@ using ArtistAssistant.Core.Plugins;
 namespace ArtistAssistant.Core.Store;
 
 /// <summary>
-/// ARCHITECTURE Section 12: one plugin in the store catalog — everything the
+/// One plugin in the store catalog — everything the
 /// store page shows and the download needs. <c>DownloadUrl</c> may be a file:
 /// address: the end-to-end test serves a .aaplugin from a local folder.
 /// </summary>
@@ -24,5 +24,5 @@ public sealed record StoreEntry(
     Uri DownloadUrl,
     long DownloadSize,
     string Sha256,
-    /// <summary>UI_STRINGS S62: the 5.x plugin this one replaces, if any.</summary>
+    /// <summary>The 5.x plugin this one replaces, if any.</summary>
     string? Replaces5x);

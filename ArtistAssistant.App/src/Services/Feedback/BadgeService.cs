@@ -2,7 +2,7 @@ using ArtistAssistant.Core.Notifications;
 
 namespace ArtistAssistant.App.Services.Feedback;
 
-/// <summary>The taskbar's overlay badge and the tray icon's badge (MSR-5.5). These two are deliberately
+/// <summary>The taskbar's overlay badge and the tray icon's badge. These two are deliberately
 /// DIFFERENT representations: `Taskbar` has a null icon when there is nothing to show (clear the overlay);
 /// `Tray` is always meaningful.
 /// Derived entirely from existing services via events (nothing polled): the plugin-problem / safe-mode /

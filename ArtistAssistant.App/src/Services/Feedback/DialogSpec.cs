@@ -9,7 +9,7 @@ namespace ArtistAssistant.App.Services.Feedback;
 public sealed record DialogButton(string Id, string Label, DialogButtonKind Kind = DialogButtonKind.Normal,
     bool ClosesDialog = true, Action? Run = null, bool Disabled = false);
 
-/// <summary>A dialog's buttons are chosen by the caller, never a fixed OK/Cancel pair (MSR-5.5). `Content`
+/// <summary>A dialog's buttons are chosen by the caller, never a fixed OK/Cancel pair. `Content`
 /// (when set) REPLACES the built-in body TextBlock/link entirely — the escape hatch for the few dialogs whose
 /// body isn't message+link (the missing-requirements' checkbox list, the web viewer's three-row info, New
 /// Project's folder-name + preview rows). `Body` being null is fine when `Content` is set. `FocusContent` is

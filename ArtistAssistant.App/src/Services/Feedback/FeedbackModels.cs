@@ -41,13 +41,13 @@ public sealed class PageInfoBarModel
     public required string Title { get; init; }
     public string? Message { get; init; }
     public FeedbackAction? Action { get; init; }
-    /// <summary>Further per-fault actions when this page-local item speaks for several sub-plugin faults at once (MSR-5.5 ⑥ —
+    /// <summary>Further per-fault actions when this page-local item speaks for several sub-plugin faults at once (
     /// e.g. Plugins ▸ Installed aggregating one fault per broken plugin, each with its own Details / Copy details). `Action` stays the
     /// primary; these are rendered inline by <see cref="Shell.FeedbackBinding"/>'s generic InfoBar apply.</summary>
     public IReadOnlyList<FeedbackAction> MoreActions { get; init; } = [];
 }
 
-/// <summary>The Severity → token/icon mapping (MSR-5.5): every surface reads colour/icon from here and never
+/// <summary>The Severity → token/icon mapping: every surface reads colour/icon from here and never
 /// hardcodes either, so all surfaces share exactly the same tokens.</summary>
 public static class SeverityMap
 {
