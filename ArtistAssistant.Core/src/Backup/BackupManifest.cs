@@ -1,7 +1,7 @@
 namespace ArtistAssistant.Core.Backup;
 
 /// <summary>
-/// Archive metadata (manifest.json inside the zip).
+/// Archive metadata (backup.json inside the zip).
 /// </summary>
 /// <param name="Format">
 /// What layout this backup was made in, so a future app knows what

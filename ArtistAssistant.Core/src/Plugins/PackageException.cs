@@ -14,14 +14,13 @@ public sealed class PackageException(PackageProblem problem, string detail)
     public PackageProblem Problem { get; } = problem;
 
     /// <summary>
-    /// For <see cref="PackageProblem.MissingDependency"/> and
-    /// <see cref="PackageProblem.BadDependencyVersion"/>: the offending dependency's
+    /// For <see cref="PackageProblem.MissingDependency"/>: the offending dependency's
     /// plugin name, so the UI can name it naturally in its message.
     /// </summary>
     public string? DependencyName { get; init; }
 
     /// <summary>
-    /// For <see cref="PackageProblem.BadDependencyVersion"/>: the required version
+    /// For <see cref="PackageProblem.MissingDependency"/>: the required version
     /// the offender actually declared.
     /// </summary>
     public string? DependencyVersion { get; init; }

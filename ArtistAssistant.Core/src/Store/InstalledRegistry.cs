@@ -34,13 +34,13 @@ public sealed record InstalledInfo(
 /// entry and the running version. Nothing else.
 /// <para/>
 /// No separate "state file" ever holds two states for one plugin, so none can disagree.
-/// <c>App.razor</c>'s title bar derives its dot from
+/// The title bar derives its dot from
 /// `Updates()`'s count, not a listing of its own.
 /// <para/>
 /// <see cref="Resolve"/>, <see cref="Source"/>, <see cref="Updates"/> and
 /// <see cref="NewPermissions"/> are pure functions of data — no file I/O, no network,
 /// directly testable. The tiny reads/writes that build <c>InstalledInfo</c>
-/// (`InstalledInfo`'s own comment above) live in <c>ArtistAssistant.PluginHost</c>,
+/// (`InstalledInfo`'s own comment above) live in the app's <c>StoreService</c>,
 /// which holds the install flow they belong to — not here.
 /// </summary>
 public static class StoreStatus

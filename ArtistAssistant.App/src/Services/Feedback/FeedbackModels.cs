@@ -41,9 +41,9 @@ public sealed class PageInfoBarModel
     public required string Title { get; init; }
     public string? Message { get; init; }
     public FeedbackAction? Action { get; init; }
-    /// <summary>Further per-fault actions when this page-local item speaks for several sub-plugin faults at once (
-    /// e.g. Plugins ▸ Installed aggregating one fault per broken plugin, each with its own Details / Copy details). `Action` stays the
-    /// primary; these are rendered inline by <see cref="Shell.FeedbackBinding"/>'s generic InfoBar apply.</summary>
+    /// <summary>Further per-fault actions when this page-local item speaks for several sub-plugin faults at once
+    /// (e.g. Plugins ▸ Installed aggregating one fault per broken plugin, each with its own Details / Copy details). `Action` stays the
+    /// primary; these are rendered inline by <see cref="MainWindow"/>'s generic InfoBar apply.</summary>
     public IReadOnlyList<FeedbackAction> MoreActions { get; init; } = [];
 }
 

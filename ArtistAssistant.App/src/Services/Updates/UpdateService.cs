@@ -53,7 +53,7 @@ public sealed partial class UpdateService : ObservableObject
 	[ObservableProperty] public partial int Percent { get; private set; }
 
 	/// <summary>The concrete backend, the settings page reads its presentation from it
-	/// (<see cref="IUpdateBackend.IsSupported"/>, <see cref="IUpdateBackend.CurrentVersion"/>).</summary>
+	/// (<see cref="IUpdateBackend.IsSupported"/>).</summary>
 	public IUpdateBackend Backend => _backend;
 
 	/// <summary>Brings the updater up (once) with the UI dispatcher: if a download is already staged, it

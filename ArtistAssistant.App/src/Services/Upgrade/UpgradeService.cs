@@ -67,7 +67,7 @@ public sealed class UpgradeService
         Install = FiveXInstallFactory.Create(paths, logger);
     }
 
-    /// <summary>Artist Assistant 5 itself (see <see cref="FiveXInstall"/>).</summary>
+    /// <summary>Artist Assistant 5 itself (see <see cref="IFiveXInstall"/>).</summary>
     public IFiveXInstall Install { get; }
 
     public event EventHandler Changed;
