@@ -1,4 +1,5 @@
 using System.Runtime.InteropServices;
+using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json;
 
@@ -24,7 +25,7 @@ public sealed class SecretStore
         // secret.
         if (!Read().TryGetValue(name, out var encoded)) return null;
         try { return Encoding.UTF8.GetString(Unprotect(Convert.FromBase64String(encoded))); }
-        catch (Exception ex) when (ex is FormatException or CryptographicFailure) { return null; }
+        catch (Exception ex) when (ex is FormatException or CryptographicException) { return null; }
     }
 
     public void Set(string name, string? value)
@@ -71,7 +72,7 @@ public sealed class SecretStore
                 ? CryptProtectData(ref input, null, ref scope, IntPtr.Zero, IntPtr.Zero, CryptProtectUiForbidden, out var output)
                 : CryptUnprotectData(ref input, IntPtr.Zero, ref scope, IntPtr.Zero, IntPtr.Zero, CryptProtectUiForbidden, out output);
             // The error is read right after the call so no later call overwrites it.
-            if (!ok) throw new CryptographicFailure(Marshal.GetLastWin32Error());
+            if (!ok) throw new CryptographicException($"DPAPI error {Marshal.GetLastWin32Error()}");
 
             try
             {
@@ -91,11 +92,6 @@ public sealed class SecretStore
             dataHandle.Free();
             entropyHandle.Free();
         }
-    }
-
-    private sealed class CryptographicFailure : Exception
-    {
-        public CryptographicFailure(int error) : base($"DPAPI error {error}") { }
     }
 
     [StructLayout(LayoutKind.Sequential)]
