@@ -171,14 +171,14 @@ public partial class App : Application, IXamlMetadataProvider
 
         services.AddSingleton(paths);
         services.AddSingleton(options);
-        services.AddSingleton(_ => new SettingsStore(paths.SettingsFile, _.GetRequiredService<ILogger<SettingsStore>>()));
+        services.AddSingleton(provider => new SettingsStore(paths.SettingsFile, provider.GetRequiredService<ILogger<SettingsStore>>()));
         services.AddSingleton<ISettingsService, SettingsService>();
         services.AddSingleton<IMotion, Motion>();
         services.AddSingleton<LayoutService>();
         services.AddSingleton<IThemeService, ThemeService>();
         services.AddSingleton<INavigationService, NavigationService>();
         services.AddSingleton<ILauncher, Launcher>();
-        services.AddSingleton(_ => new NotificationStore(paths.NotificationsFile, _.GetRequiredService<ILogger<NotificationStore>>()));
+        services.AddSingleton(provider => new NotificationStore(paths.NotificationsFile, provider.GetRequiredService<ILogger<NotificationStore>>()));
         services.AddSingleton<IWindowsNotifications, WindowsNotifications>();
         services.AddSingleton<ISoundPlayer, SoundPlayer>();
         services.AddSingleton<BadgeService>();
@@ -187,19 +187,19 @@ public partial class App : Application, IXamlMetadataProvider
         services.AddSingleton<FeedbackService>();
         // The interface registration forwards to the concrete singleton, so both resolve to one
         // shared instance.
-        services.AddSingleton<IFeedbackService>(_ => _.GetRequiredService<FeedbackService>());
+        services.AddSingleton<IFeedbackService>(provider => provider.GetRequiredService<FeedbackService>());
 
-        services.AddSingleton(_ =>
+        services.AddSingleton(provider =>
         {
             // An empty or null folder setting falls back to the default plugins folder. The
             // setting is read once, when the catalog is first resolved.
-            var folder = _.GetRequiredService<ISettingsService>().Current.Plugins.Folder;
+            var folder = provider.GetRequiredService<ISettingsService>().Current.Plugins.Folder;
             return new PluginCatalog(string.IsNullOrEmpty(folder) ? paths.PluginsFolder : folder,
-                _.GetRequiredService<ILogger<PluginCatalog>>());
+                provider.GetRequiredService<ILogger<PluginCatalog>>());
         });
         services.AddSingleton<PluginHost>();
         services.AddSingleton<StartWithWindows>();
-        services.AddSingleton(_ => CreateUpdateBackend(options, _.GetRequiredService<ISettingsService>()));
+        services.AddSingleton(provider => CreateUpdateBackend(options, provider.GetRequiredService<ISettingsService>()));
         services.AddSingleton<UpdateService>();
         services.AddSingleton<BackupService>();
         services.AddSingleton<InstallFlow>();
@@ -207,10 +207,10 @@ public partial class App : Application, IXamlMetadataProvider
         services.AddSingleton<UpgradeService>();
 
         services.AddSingleton<MainWindow>();
-        services.AddSingleton<IAppWindow>(_ => _.GetRequiredService<MainWindow>());
+        services.AddSingleton<IAppWindow>(provider => provider.GetRequiredService<MainWindow>());
         // The Lazy wrapper lets services take IAppWindow without resolving MainWindow while they
         // are being constructed. Its value is created on the first access to .Value.
-        services.AddSingleton(_ => new Lazy<IAppWindow>(_.GetRequiredService<IAppWindow>));
+        services.AddSingleton(provider => new Lazy<IAppWindow>(provider.GetRequiredService<IAppWindow>));
 
         services.AddTransient<HomeViewModel>();
         services.AddTransient<PluginManagerViewModel>();

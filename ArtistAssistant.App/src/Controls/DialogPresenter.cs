@@ -146,15 +146,15 @@ public sealed class DialogPresenter
         focus = null;
         for (var index = 0; index < buttons.Count; index++)
         {
-            var spec2 = buttons[index];
-            var button = BuildButton(spec2);
-            button.IsEnabled = !spec2.Disabled;
+            var buttonSpec = buttons[index];
+            var button = BuildButton(buttonSpec);
+            button.IsEnabled = !buttonSpec.Disabled;
             button.Click += (_, _) =>
             {
                 // Run executes before Close and fires even for buttons that do not close the
                 // dialog.
-                spec2.Run?.Invoke();
-                if (spec2.ClosesDialog) session.Close(spec2.Id);
+                buttonSpec.Run?.Invoke();
+                if (buttonSpec.ClosesDialog) session.Close(buttonSpec.Id);
             };
             if (row is Microsoft.UI.Xaml.Controls.Grid grid)
             {
@@ -168,7 +168,7 @@ public sealed class DialogPresenter
             row.Children.Add(button);
             // An explicit FocusButtonId wins over the kind-based defaults below. If several
             // buttons share that id, the last one is used.
-            if (spec.FocusButtonId == spec2.Id) focus = button;
+            if (spec.FocusButtonId == buttonSpec.Id) focus = button;
         }
 
         // Default focus: the normal button when a danger button is present, else the primary one.

@@ -182,10 +182,10 @@ public sealed partial class NotificationCenter : UserControl
         if (row == null) return;
 
         // A row with an action closes the flyout once the action has run.
-        bool runsPluginAction = _feedback.HasAction(row.Record);
+        bool hasAction = _feedback.HasAction(row.Record);
         await _feedback.RunNotification(row.Record.Id);
 
-        if (runsPluginAction)
+        if (hasAction)
         {
             CloseRequested?.Invoke(this, EventArgs.Empty);
         }

@@ -956,11 +956,11 @@ public sealed partial class UpgradePage : Page
             caption.VerticalAlignment = VerticalAlignment.Center;
             Grid.SetColumn(caption, 1);
             row.Children.Add(caption);
-            var state2 = Small(Loc.Get(ready ? "Upgrade_Ready" : "Upgrade_NotYet"), ready ? "AATagSuccessTextBrush" : "AATextTertiaryBrush");
-            state2.FontWeight = FontWeights.SemiBold;
-            state2.VerticalAlignment = VerticalAlignment.Center;
-            Grid.SetColumn(state2, 2);
-            row.Children.Add(state2);
+            var status = Small(Loc.Get(ready ? "Upgrade_Ready" : "Upgrade_NotYet"), ready ? "AATagSuccessTextBrush" : "AATextTertiaryBrush");
+            status.FontWeight = FontWeights.SemiBold;
+            status.VerticalAlignment = VerticalAlignment.Center;
+            Grid.SetColumn(status, 2);
+            row.Children.Add(status);
             list.Children.Add(Row(row));
         }
         Card.Children.Add(list);

@@ -640,8 +640,8 @@ internal sealed class PluginContext : IPluginContext, IPageRegistry, IWidgetRegi
     {
         RequirePermission("notifications");
         // Routed to the first page the plugin registered, or its placeholder when it has none.
-        var host = _runtime.Pages.FirstOrDefault()?.HostKey ?? _runtime.PlaceholderKey;
-        Services.Feedback.Notify(severity, title, message, Wrap(action), _runtime.Id, "page:" + host);
+        var hostKey = _runtime.Pages.FirstOrDefault()?.HostKey ?? _runtime.PlaceholderKey;
+        Services.Feedback.Notify(severity, title, message, Wrap(action), _runtime.Id, "page:" + hostKey);
     }
 
     void INotifier.SetAttention(bool value) => _host.SetAttention(_runtime, value);

@@ -77,7 +77,7 @@ internal sealed class PluginStorage(string folder) : IPluginStorage
     /// <summary>
     /// Building this path goes through DataFolder, so it also creates the folder.
     /// </summary>
-    private string File => Path.Combine(DataFolder, "data.json");
+    private string DataFile => Path.Combine(DataFolder, "data.json");
 
     /// <summary>
     /// A new store is built on every access, so no secret-store instance outlives a single Get or
@@ -107,8 +107,8 @@ internal sealed class PluginStorage(string folder) : IPluginStorage
         {
             // Only JsonException is caught. I/O failures while reading still propagate to the
             // caller.
-            return global::System.IO.File.Exists(File)
-                ? JsonSerializer.Deserialize<T>(global::System.IO.File.ReadAllText(File), Options) ?? new T()
+            return File.Exists(DataFile)
+                ? JsonSerializer.Deserialize<T>(File.ReadAllText(DataFile), Options) ?? new T()
                 : new T();
         }
         catch (JsonException)
@@ -124,12 +124,12 @@ internal sealed class PluginStorage(string folder) : IPluginStorage
     {
         // The temp file sits in the same folder as the target, so the move below stays on one
         // volume.
-        global::System.IO.File.WriteAllText(
-            File + ".tmp",
+        File.WriteAllText(
+            DataFile + ".tmp",
             JsonSerializer.Serialize(value, Options));
 
         // overwrite: true replaces the previous document in a single move.
-        global::System.IO.File.Move(File + ".tmp", File, overwrite: true);
+        File.Move(DataFile + ".tmp", DataFile, overwrite: true);
     }
 }
 

@@ -24,13 +24,13 @@ public static class FiveXFolder
     public static string? For(string dataRoot)
     {
         // Trailing separators are trimmed so "C:\Data\" and "C:\Data" compare equal.
-        var real = Path.GetFullPath(AppPaths.DefaultRoot).TrimEnd(Path.DirectorySeparatorChar);
-        var test = string.Equals(Path.GetFullPath(dataRoot).TrimEnd(Path.DirectorySeparatorChar), real, StringComparison.OrdinalIgnoreCase)
+        var defaultRoot = Path.GetFullPath(AppPaths.DefaultRoot).TrimEnd(Path.DirectorySeparatorChar);
+        var folder = string.Equals(Path.GetFullPath(dataRoot).TrimEnd(Path.DirectorySeparatorChar), defaultRoot, StringComparison.OrdinalIgnoreCase)
             ? RealFolder
             : Environment.GetEnvironmentVariable(TestFolderVariable);
         // An unset variable gives null here, so a non-default data folder without it finds
         // nothing.
-        return string.IsNullOrEmpty(test) || !Directory.Exists(test) ? null : test;
+        return string.IsNullOrEmpty(folder) || !Directory.Exists(folder) ? null : folder;
     }
 
     /// <summary>The full path of <paramref name="relativePath"/> within <paramref name="folder"/>:

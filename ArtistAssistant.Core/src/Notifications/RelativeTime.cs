@@ -15,7 +15,7 @@ public static class RelativeTime
         // The age is measured on instants, but days are compared in local time, so a moment from
         // late last night can still read as Yesterday even when under an hour's difference is
         // caught first.
-        var when_ = when.ToLocalTime();
+        var localWhen = when.ToLocalTime();
         var today = now.ToLocalTime().Date;
         var age = now - when;
 
@@ -30,18 +30,18 @@ public static class RelativeTime
             return (RelativeTimeKind.MinutesAgo, (int)age.TotalMinutes);
         }
 
-        if (when_.Date == today)
+        if (localWhen.Date == today)
         {
             return (RelativeTimeKind.Today, 0);
         }
 
-        if (when_.Date == today.AddDays(-1))
+        if (localWhen.Date == today.AddDays(-1))
         {
             return (RelativeTimeKind.Yesterday, 0);
         }
 
         // Six calendar days back from today still count; seven days back falls to Older.
-        if (when_.Date > today.AddDays(-7))
+        if (localWhen.Date > today.AddDays(-7))
         {
             return (RelativeTimeKind.ThisWeek, 0);
         }

@@ -453,7 +453,7 @@ public sealed class NotesController : IDisposable
         if (encoding == TextEncodingKind.Ansi
             && !TextFileCodec.FitsAnsi(doc.Text, AnsiCodePage))
         {
-            int fallback = await _context.Feedback.ChooseAsync(
+            int answer = await _context.Feedback.ChooseAsync(
             S("AnsiTitle"), string.Format(S("AnsiBody"), Path.GetFileName(path)),
             [
                 new DialogChoice(S("AnsiSaveUtf8"), DialogChoiceKind.Primary),
@@ -461,7 +461,7 @@ public sealed class NotesController : IDisposable
             ]);
             // Anything but the UTF-8 choice, including the dialog being dismissed, cancels the
             // save.
-            if (fallback != 0) return false;
+            if (answer != 0) return false;
             // The fallback only reaches the document after a successful write, below.
             encoding = TextEncodingKind.Utf8;
         }
@@ -755,7 +755,7 @@ public sealed class NotesController : IDisposable
         {
             try
             {
-                DecodedText d = TextFileCodec.Decode(
+                DecodedText decoded = TextFileCodec.Decode(
                     File.ReadAllBytes(path), AnsiCodePage, note.LineEnding);
                 // The file's own text is what's saved there; where the kept
                 // text differs, the tab comes back as unsaved.
@@ -763,10 +763,10 @@ public sealed class NotesController : IDisposable
                 {
                     FilePath = path,
                     Text = text,
-                    Encoding = d.Encoding,
-                    LineEnding = d.LineEnding,
+                    Encoding = decoded.Encoding,
+                    LineEnding = decoded.LineEnding,
                     DiskStamp = FileStamp.Of(path),
-                    IsDirty = text != d.Text
+                    IsDirty = text != decoded.Text
                 };
             }
             catch (Exception ex) when (ex is IOException or UnauthorizedAccessException)

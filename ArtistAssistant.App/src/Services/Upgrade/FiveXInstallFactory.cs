@@ -25,10 +25,10 @@ public static class FiveXInstallFactory
             return new InnoFiveXInstall(logger);
         }
 
-        var stand = Environment.GetEnvironmentVariable(StandInVariable);
+        var standInFolder = Environment.GetEnvironmentVariable(StandInVariable);
         // An empty variable is treated as unset.
-        return string.IsNullOrEmpty(stand)
+        return string.IsNullOrEmpty(standInFolder)
             ? new NoFiveXInstall()
-            : new StandInFiveXInstall(stand, logger);
+            : new StandInFiveXInstall(standInFolder, logger);
     }
 }
