@@ -131,10 +131,9 @@ public partial class App : Application, IXamlMetadataProvider
         // Activations from later launches can arrive on a non-UI thread, which is why the handler
         // marshals onto the window's dispatcher.
         AppInstance.GetCurrent().Activated += OnRedirectedActivation;
-        var options = Program.Options;
         // Fire-and-forget with a guard so a startup failure shows instead of
         // dying silently with the main window still collapsed.
-        _ = StartWindowAsync(_window, options);
+        _ = StartWindowAsync(_window, Program.Options);
         // Toast/tray clicks can arrive as a file activation, too (no-op for an
         // ordinary launch.)
         notifications.HandleLaunchActivation();

@@ -1658,7 +1658,7 @@ public sealed partial class MainWindow : Window, IAppWindow
         var display = DisplayArea.GetFromRect(new RectInt32(rect.X, rect.Y, rect.Width, rect.Height),
             DisplayAreaFallback.None);
         // A rect on no display, or smaller than the minimum size, is rejected.
-        if (display == null || rect.Width < (int)MinWidth || rect.Height < (int)MinHeight)
+        if (display == null || rect.Width < MinWidth || rect.Height < MinHeight)
             return false;
 
         var work = display.WorkArea;
@@ -1878,7 +1878,7 @@ public sealed partial class MainWindow : Window, IAppWindow
         _navigation.Navigated += OnNavigated;
 
         // The scrim and the plugin header follow every IsPaneOpen change, including ones from code.
-        ((NavigationView)NavView).RegisterPropertyChangedCallback(
+        NavView.RegisterPropertyChangedCallback(
             NavigationView.IsPaneOpenProperty, (_, _) => UpdatePaneChrome());
         NavView.DisplayModeChanged += (_, _) => UpdatePaneChrome();
         Root.SizeChanged += OnRootSizeChanged;

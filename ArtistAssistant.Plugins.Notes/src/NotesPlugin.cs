@@ -153,7 +153,6 @@ public sealed class NotesPlugin : IPlugin
         int index = 0;
         foreach (string path in Controller.RecentFiles.Take(5))
         {
-            string target = path;
             string name = Path.GetFileName(path);
             _recentCommands.Add(_context.Commands.Register(new CommandRegistration(
                 $"recent-{index++}",
@@ -164,7 +163,7 @@ public sealed class NotesPlugin : IPlugin
                     // The command can still be invoked after deactivation has cleared the
                     // controller.
                     if (Controller is not null)
-                        await Controller.OpenAsync(target);
+                        await Controller.OpenAsync(path);
                 })));
         }
     }

@@ -50,10 +50,10 @@ public sealed class DialogSession
         // not rebuilt.
         if (IsClosed) return;
         Spec = spec;
-        ((ContentControl)Dialog).Content = DialogPresenter.BuildLayout(spec, this, _narrow, out _focus);
+        Dialog.Content = DialogPresenter.BuildLayout(spec, this, _narrow, out _focus);
         // Focusing before load would target an element not yet in the visual tree, so an unloaded
         // dialog keeps its focus target until FocusDefault is called later.
-        if (((FrameworkElement)Dialog).IsLoaded) FocusDefault();
+        if (Dialog.IsLoaded) FocusDefault();
     }
 
     internal void Relayout(bool narrow)

@@ -134,7 +134,7 @@ public sealed partial class PluginManagerPage
             Content = Loc.Get("Store_Retry"),
             Style = (Style)r["AAButtonStyle"],
         };
-        ((Button)_storeBar.ActionButton).Click += (_, _) => _store.RefreshAsync(force: true);
+        _storeBar.ActionButton.Click += (_, _) => _store.RefreshAsync(force: true);
 
         // Announced to assistive technology when it changes
 

@@ -129,19 +129,18 @@ public sealed partial class PluginSettingsPage : Page
             if (PluginPermissions.IsRevocable(permission))
             {
                 button = new Button { Content = Services.Loc.Get(granted ? "PluginSettings_Revoke" : "PluginSettings_Allow"), Style = (Style)Application.Current.Resources["AAButtonStyle"] };
-                var key = permission;
                 button.Click += async (_, _) =>
                 {
                     // Reads the grant again at click time instead of using the captured value, so
                     // a second click after a change outside this page still does the right thing.
-                    if (p.Installed.IsGranted(key))
+                    if (p.Installed.IsGranted(permission))
                     {
-                        await _host.RevokePermissionAsync(p, key);
+                        await _host.RevokePermissionAsync(p, permission);
                         _feedback.Toast(Severity.Success, Services.Loc.Get("Toast_PermissionRevoked_Title"),
-                            Services.Loc.Format(RevokedMessage(key), p.Name));
+                            Services.Loc.Format(RevokedMessage(permission), p.Name));
                     }
                     else
-                        await _host.GrantPermissionAsync(p, key);
+                        await _host.GrantPermissionAsync(p, permission);
                     // Rebuilds straight away so the button label and the granted text show the new
                     // state without waiting for the host to raise Changed.
                     Build();

@@ -132,8 +132,7 @@ public static class StorePresenter {
 	public static FrameworkElement Tile(StoreService store, StoreEntry entry, double size) {
 		var host = new Grid { Width = size, Height = size, VerticalAlignment = VerticalAlignment.Center };
 		AutomationProperties.SetAccessibilityView(host, AccessibilityView.Raw);
-		FrameworkElement tile = PluginTile.Create(signed: true, size, icon: null, iconPath: null);
-		host.Children.Add(tile);
+		host.Children.Add(PluginTile.Create(signed: true, size, icon: null, iconPath: null));
 		Uri? url = entry.Icon;
 		// The fetch is not awaited, so the tile returns at once with the lettered square and is
 		// swapped later.

@@ -424,7 +424,7 @@ public sealed partial class UpgradePage : Page
 
         // Created before the footer call because Footer needs it, and kept in _primary so
         // FocusPrimary can find it.
-        _primary = ActionButton(Loc.Get("Upgrade_Continue"), accent: true, new Action(() => _ = ShowAsync(UpgradeScreen.Tools)));
+        _primary = ActionButton(Loc.Get("Upgrade_Continue"), accent: true, () => _ = ShowAsync(UpgradeScreen.Tools));
 
         // One point of the welcome: its severity mark beside a heading and a line of detail.
         Border Point(Severity icon, string heading, string detail)

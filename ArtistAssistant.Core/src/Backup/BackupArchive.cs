@@ -108,11 +108,10 @@ public static class BackupArchive
                     throw new BackupException(BackupProblem.Damaged, "settings.json is damaged");
                 }
 
-                var settings = read.Settings;
                 // The first path segment below plugin-data/ is the plugin's folder, compared
                 // case-insensitively.
                 var plugins = PluginDataEntries(zip).Select(e => e.Path.Split('/')[0]).Distinct(StringComparer.OrdinalIgnoreCase).ToList();
-                return new BackupContents(settings, plugins, manifest.Created, manifest.AppVersion);
+                return new BackupContents(read.Settings, plugins, manifest.Created, manifest.AppVersion);
             }
             finally
             {

@@ -111,8 +111,7 @@ public sealed class UpgradeService
     {
         // The catalog, when there is one, decides the id and name of each tool; KnownIds is
         // consulted only when this returns no catalog.
-        CatalogResult result = await _store.RefreshAsync(force: false);
-        StoreCatalog catalog = result.Catalog;
+        StoreCatalog catalog = (await _store.RefreshAsync(force: false)).Catalog;
         List<UpgradeTool> tools = [];
 
         if (catalog is not null)
