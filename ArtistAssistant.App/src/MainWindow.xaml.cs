@@ -982,9 +982,9 @@ public sealed partial class MainWindow : Window, IAppWindow
         {
             var shown = p.RegisteredPages.FirstOrDefault(page => page.Registration.ShowInNavigation);
             if (shown == null)
-                return new MenuPlugin(p.Id, p.Name, "\uEA86", null);
+                return new MenuPlugin(p.Id, p.Name, Glyphs.Plugin, null);
             return new MenuPlugin(p.Id, p.Name,
-                string.IsNullOrEmpty(shown.Registration.IconGlyph) ? "\uEA86" : shown.Registration.IconGlyph,
+                string.IsNullOrEmpty(shown.Registration.IconGlyph) ? Glyphs.Plugin : shown.Registration.IconGlyph,
                 shown.Registration.IconPathData);
         }).ToList();
 
@@ -1033,14 +1033,14 @@ public sealed partial class MainWindow : Window, IAppWindow
                 // Loading placeholders show a ring, NotLoaded ones do not; both use the
                 // placeholder key.
                 case PluginState.NotLoaded or PluginState.Loading:
-                    entries.Add(new NavEntry(plugin.PlaceholderKey, plugin.Name, "\uEA86",
+                    entries.Add(new NavEntry(plugin.PlaceholderKey, plugin.Name, Glyphs.Plugin,
                         plugin.State == PluginState.Loading, false));
                     break;
                 case PluginState.Failed:
                 // A crashed plugin that still has shown pages keeps them, marked as having a
                 // problem; with no pages it falls back to the placeholder.
                 case PluginState.Crashed when pages.Count == 0:
-                    entries.Add(new NavEntry(plugin.PlaceholderKey, plugin.Name, "\uEA86", false, true));
+                    entries.Add(new NavEntry(plugin.PlaceholderKey, plugin.Name, Glyphs.Plugin, false, true));
                     break;
                 case PluginState.Running or PluginState.Crashed:
                     entries.AddRange(pages.Select(page => new NavEntry(page.HostKey, page.Registration.Title,
@@ -1131,7 +1131,7 @@ public sealed partial class MainWindow : Window, IAppWindow
         }
         else if (item.Icon is not FontIcon font || font.Glyph != entry.Glyph)
         {
-            item.Icon = new FontIcon { Glyph = string.IsNullOrEmpty(entry.Glyph) ? "\uEA86" : entry.Glyph };
+            item.Icon = new FontIcon { Glyph = string.IsNullOrEmpty(entry.Glyph) ? Glyphs.Plugin : entry.Glyph };
         }
 
         if (entry.Problem)

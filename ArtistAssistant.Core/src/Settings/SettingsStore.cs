@@ -62,7 +62,7 @@ public sealed class SettingsStore
     /// files jump versions without migrating.
     /// </summary>
     public SettingsStore(string file, ILogger<SettingsStore>? logger = null)
-        : this(file, SettingsMigrations.All, 2, logger) { }
+        : this(file, SettingsMigrations.All, AppSettings.CurrentSchemaVersion, logger) { }
 
     internal SettingsStore(
         string file,

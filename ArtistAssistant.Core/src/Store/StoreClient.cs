@@ -111,7 +111,7 @@ public sealed class StoreClient
 
         // A schema above 1 is not cached, so the older saved copy stays on disk but is not shown
         // either.
-        if (catalog.SchemaVersion > 1)
+        if (catalog.SchemaVersion > StoreCatalogParser.CurrentSchemaVersion)
         {
             _logger.LogInformation("Store catalog schema {Schema} is newer than this app understands", catalog.SchemaVersion);
             return new CatalogResult(CatalogOutcome.NoStoreForVersion);
@@ -143,7 +143,7 @@ public sealed class StoreClient
             // store's catalogue.
             if (meta is null || _catalogUrl is null || meta.Url != _catalogUrl.AbsoluteUri) return null;
             var catalog = StoreCatalogParser.Parse(File.ReadAllText(CacheFile), _catalogUrl, out _);
-            return catalog.SchemaVersion <= 1 ? (catalog, meta.FetchedAt) : null;
+            return catalog.SchemaVersion <= StoreCatalogParser.CurrentSchemaVersion ? (catalog, meta.FetchedAt) : null;
         }
         catch (Exception ex) when (ex is IOException or UnauthorizedAccessException or JsonException or StoreCatalogException)
         {
