@@ -5,16 +5,11 @@ using System.Threading.Tasks;
 using CommunityToolkit.WinUI.Controls;
 using H.NotifyIcon;
 using Microsoft.UI.Xaml;
-using Microsoft.UI.Xaml.Automation;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Input;
-using Microsoft.UI.Xaml.Media;
 using Microsoft.UI.Xaml.Media.Imaging;
-using Windows.Foundation;
-using ArtistAssistant.App.Services;
 using ArtistAssistant.App.Services.Feedback;
 using U = Microsoft.UI.Xaml.Controls;
-using W = Microsoft.UI.Xaml;
 
 namespace ArtistAssistant.App.Controls;
 
